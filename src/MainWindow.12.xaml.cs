@@ -1,0 +1,1897 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Media;
+using System.Windows.Shapes;
+
+namespace IxnoVio
+{
+    /// <summary>
+    /// Named elements and event wiring of the main window.
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        #region Title bar and tab bar
+
+        internal Grid RootGrid;
+        internal RowDefinition Win11MicaRootGridRow;
+        internal TextBlock Titlebar_Text;
+        internal Button BtnMaximize;
+        internal TabControl tabControl;
+        internal StackPanel Tb_dashboard_wrappannel_header_applogo;
+        internal Border Tb_dashboard_border_header_applogo;
+        internal Grid Tb_dashboard_grid_header_applogo;
+        internal Image AppLogoImage;
+        internal TextBlock dashboard_app_title;
+        internal StackPanel stackpanel_tabbar_buttons_left;
+        internal Button ShowMessagesButton;
+        internal StackPanel wrappanel_ShowMessagesButton_label;
+        internal Border NotificationBellButton_CurrentNumber_border;
+        internal TextBlock NotificationBellButton_CurrentNumber;
+        internal Button ShowAdmiBotButton;
+        internal StackPanel stackpanel_tabbar_buttons_right;
+        internal Button Button_Open_Tab_Help;
+        internal Button Button_Open_Tab_Settings;
+
+        #endregion
+
+        #region Dashboard tab
+
+        internal TabItem Tab_Dashboard;
+        internal ScrollViewer ScrollViewer_Tab_Dashboard;
+        internal WrapPanel Tb_dashboard_wrappannel_all;
+        internal Grid Tb_dashboard_wrappannel_border_header_grid;
+        internal Border Tb_dashboard_wrappannel_border_header;
+        internal Grid Tb_dashboard_wrappannel_header;
+        internal WrapPanel Tb_dashboard_wrappannel_header_time;
+        internal TextBlock dashboard_time;
+        internal TextBlock txtblock_time;
+        internal Button Button_dashboard_appupdate_icon;
+        internal TextBlock txtblock_dashboard_appupdate_label;
+        internal TextBlock txtblock_dashboard_appupdate;
+        internal TextBlock txtblock_username;
+        internal WrapPanel Tb_dashboard_wrappannel_header_buttons_wrappannel;
+        internal Button Button_app_restart;
+        internal Button Button_run_app_as_admin;
+        internal WrapPanel Tb_dashboard_wrappannel_header_license;
+        internal TextBlock txtblock_license_status_text;
+        internal Button Button_border_bottom_sendfeedback;
+        internal Button Button_open_discord_server_invitation;
+        internal Grid Dashboard_DevModeWarningBox_grid;
+        internal Border Dashboard_DevModeWarningBox;
+        internal TextBlock Dashboard_DevModeWarningBox_header_infolabel_icon_row0;
+        internal Grid Tb_dashboard_wrappannel_header_appupdate_border_all_grid;
+        internal Border Tb_dashboard_wrappannel_header_appupdate_border_all;
+        internal Grid Tb_dashboard_grid_usageinfo_top;
+        internal StackPanel Tb_dashboard_wrappanel_usageinfo_top_label;
+        internal TextBlock Tb_dashboard_wrappanel_usageinfo_top_pctype_text;
+        internal WrapPanel Tb_dashboard_wrappanel_usageinfo_top_pctype;
+        internal WrapPanel Tb_dashboard_wrappanel_usageinfo_top_energymode_wrappanel;
+        internal TextBlock Tb_dashboard_wrappanel_usageinfo_top_energymode_text;
+        internal Button Button_Dashboard_energymode_PowerSaver;
+        internal Button Button_Dashboard_energymode_Balanced;
+        internal Button Button_Dashboard_energymode_HighPerformance;
+        internal StackPanel Monitor_Brightness;
+        internal TextBlock txtblock_ComboBox_brightness;
+        internal ComboBox ComboBox_brightness;
+        internal StackPanel Dashboard_DarkMode_Stackpanel;
+        internal TextBlock Dashboard_DarkMode_stackpanel_label;
+        internal Button Button_pcsettings_change_darkmode;
+        internal TextBlock Button_pcsettings_change_darkmode_text;
+        internal StackPanel Tb_dashboard_wrappanel_usageinfo_top_rightside;
+        internal StackPanel Tb_dashboard_wrappanel_usageinfo_top_checkbox;
+        internal CheckBox Tb_dashboard_writeusagelogs_checkbox;
+        internal TextBlock Tb_dashboard_writeusagelogs_info;
+        internal TextBlock textblock_writelogs_text_info_tooltip;
+        internal TextBlock txtblock_dashboard_usageinfo_intervalinfo;
+        internal Grid Tb_dashboard_border_usage_cpuPanel_grid;
+        internal Border Tb_dashboard_border_usage_cpuPanel;
+        internal StackPanel wrappanel_usage_cpuPanel;
+        internal TextBlock textBlock_usageinfo_cpu_label;
+        internal TextBlock textBlock_usageinfo_cpu_info_label;
+        internal TextBlock textBlock_usageinfo_cpu_info;
+        internal ProgressBar prog_bar_cpu_usage;
+        internal TextBlock wrappanel_usageinfo_cpu_name_value;
+        internal WrapPanel wrappanel_usageinfo_cpu_socket;
+        internal TextBlock wrappanel_usageinfo_cpu_socket_desc;
+        internal TextBlock wrappanel_usageinfo_cpu_socket_value;
+        internal TextBlock wrappanel_usageinfo_cpu_arch_spacer;
+        internal TextBlock wrappanel_usageinfo_cpu_arch_desc;
+        internal TextBlock wrappanel_usageinfo_cpu_arch_value;
+        internal WrapPanel wrappanel_usageinfo_cpu_CPUCores;
+        internal TextBlock wrappanel_usageinfo_cpu_CPUCores_desc;
+        internal TextBlock wrappanel_usageinfo_cpu_arch_valsdfsdfue;
+        internal TextBlock wrappanel_usageinfo_cpu_CPUCores_value;
+        internal Grid Tb_dashboard_border_usage_ram_usage_grid;
+        internal Border Tb_dashboard_border_usage_ram_usage;
+        internal StackPanel wrappanel_usage_ram_usage;
+        internal TextBlock wrappanel_usageinfo_ram_usage_percentage_rounded_formatted_desc;
+        internal TextBlock wrappanel_usageinfo_ram_usage_percentage_rounded_formatted_value;
+        internal ProgressBar prog_bar_ram_usage;
+        internal Grid wrappanel_usageinfo_ram_formattedusageinfo_ram_avail;
+        internal TextBlock wrappanel_usageinfo_ram_formattedusageinfo_ram_avail_desc;
+        internal TextBlock wrappanel_usageinfo_ram_formattedusageinfo_ram_avail_value;
+        internal Grid wrappanel_usageinfo_ram_total_formatted;
+        internal TextBlock wrappanel_usageinfo_ram_total_formatted_desc;
+        internal TextBlock wrappanel_usageinfo_ram_total_formatted_value;
+        internal Grid Tb_dashboard_border_usage_diskPanel_grid;
+        internal Border Tb_dashboard_border_usage_diskPanel;
+        internal WrapPanel wrappanel_usage_diskPanel;
+        internal WrapPanel usage_diskPanel;
+        internal TextBlock hinweisTextBlock;
+
+        #endregion
+
+        #region Tools tab
+
+        internal TabItem Tab_Tools;
+        internal WrapPanel wrappanel_shortcuts;
+        internal Grid border_shortcuts_tools_grid;
+        internal Border border_shortcuts_tools;
+        internal WrapPanel wrappanel_shortcuts_tools_content;
+        internal WrapPanel wrappanel_shortcuts_tools_text;
+        internal TextBlock textblock_shortcuts_tools_text;
+        internal WrapPanel tools_shortcuts_buttons_all;
+        internal WrapPanel tools_shortcuts_buttons_row1;
+        internal Button Button_start_cmd;
+        internal Button Button_start_ps;
+        internal WrapPanel tools_shortcuts_buttons_row3;
+        internal Button Button_start_taskmgr;
+        internal Button Button_start_eventvwr;
+        internal Grid border_shortcuts_tools_system_grid;
+        internal Border border_shortcuts_tools_system;
+        internal WrapPanel wrappanel_shortcuts_tools_system_content;
+        internal WrapPanel wrappanel_shortcuts_tools_system_text;
+        internal TextBlock textblock_shortcuts_tools_system_text;
+        internal WrapPanel tools_shortcuts_tools_system_buttons_all;
+        internal WrapPanel tools_shortcuts_system_buttons_row1;
+        internal Button Button_start_dxdiag;
+        internal Button Button_start_msconfig;
+        internal WrapPanel tools_shortcuts_buttons_row4;
+        internal Button Button_start_services;
+        internal Button Button_start_regedit;
+        internal Grid stackpanel_shortcuts_network_grid;
+        internal Border stackpanel_shortcuts_network;
+        internal WrapPanel wrappanel_shortcuts_network_content;
+        internal WrapPanel wrappanel_shortcuts_network_text;
+        internal TextBlock textblock_shortcuts_network_text;
+        internal WrapPanel stackpanel_shortcuts_network_buttons_all;
+        internal Border shortcuts_network_header_infolabel_icon_row0_leftcolor;
+        internal TextBlock shortcuts_network_header_infolabel_icon_row0;
+        internal TextBlock shortcuts_network_header_infolabel_text_row0;
+        internal WrapPanel stackpanel_shortcuts_network_buttons_row2;
+        internal Button Button_show_ipconfig;
+        internal Button Button_renew_ipconfig;
+        internal Grid border_shortcuts_useractions_grid;
+        internal Border border_shortcuts_useractions;
+        internal WrapPanel wrappanel_shortcuts_usersettings;
+        internal WrapPanel wrappanel_shortcuts_useractions_text;
+        internal TextBlock textblock_shortcuts_useractions_text;
+        internal WrapPanel stackpanel_shortcuts_useractions_buttons_row1;
+        internal Button Button_shortcuts_useractions_cleartempfiles;
+        internal Button Button_update_cleariconcache;
+        internal WrapPanel stackpanel_shortcuts_useractions_buttons_row2;
+        internal Button Button_pc_control_logoff;
+        internal Grid border_shortcuts_systemactions_grid;
+        internal Border border_shortcuts_systemactions;
+        internal WrapPanel wrappanel_shortcuts_systemactions_content;
+        internal WrapPanel wrappanel_shortcuts_systemactions_text;
+        internal TextBlock textblock_shortcuts_systemactions_text;
+        internal WrapPanel stackpanel_shortcuts_systemactions_buttons_all;
+        internal WrapPanel wrappanel_software_feature_buttons;
+        internal Button Button_update_winpackages;
+        internal Button Button_WinUpdateCheck;
+        internal TextBlock LoadingText_Button_WinUpdateCheck;
+        internal System.Windows.Media.ScaleTransform ScaleTransform_Button_WinUpdateCheck;
+        internal System.Windows.Media.RotateTransform RotateTransformLadeKreis_Button_WinUpdateCheck;
+        internal WrapPanel stackpanel_shortcuts_systemactions_buttons_row1;
+        internal Button Button_shortcuts_useractions_gpupdate;
+        internal Button Button_ShowExecutionPolicy;
+        internal WrapPanel stackpanel_shortcuts_systemactions_buttons_row3;
+        internal Button Button_pc_control_shutdown;
+        internal Button Button_pc_control_restart;
+        internal Grid border_shortcuts_adminactions_grid;
+        internal Border border_shortcuts_adminactions;
+        internal WrapPanel wrappanel_shortcuts_adminactions_content;
+        internal WrapPanel wrappanel_shortcuts_adminactions_text;
+        internal TextBlock textblock_shortcuts_adminactions_text;
+        internal WrapPanel stackpanel_shortcuts_adminactions_buttons_all;
+        internal Border shortcuts_adminactions_header_infolabel_icon_row0_leftcolor;
+        internal TextBlock shortcuts_adminactions_header_infolabel_icon_row0;
+        internal TextBlock shortcuts_adminactions_header_infolabel_text_row0;
+        internal WrapPanel stackpanel_shortcuts_adminactions_buttons_row2;
+        internal Button Button_shortcuts_useractions_create_new_user;
+        internal Button Button_shortcuts_sfc_scannow;
+        internal Grid border_shortcuts_pcsettings_grid;
+        internal Border border_shortcuts_pcsettings;
+        internal WrapPanel stackpanel_shortcuts_pcsettings;
+        internal TextBlock textblock_linkstosettings;
+        internal WrapPanel stackpanel_shortcuts_pcsettings_buttons;
+        internal Button Button_linktosysteminfo;
+        internal Button Button_LinkToKnownWifiSettings;
+        internal Button Button_LinkToChangeDesktopWallpaperSettings;
+        internal Button Button_LinkToChangeNightLightInSettings;
+
+        #endregion
+
+        #region PC info tab
+
+        internal TabItem Tab_PC_Info;
+        internal Grid border_pcinfo_runtimeInfo_grid;
+        internal Border border_pcinfo_runtimeInfo;
+        internal TextBox txt_pc_info_OS;
+        internal TextBox txt_osNameLabel;
+        internal TextBox txt_osNameLabelContent;
+        internal TextBox txt_osVersionLabel;
+        internal TextBlock txt_osVersionLabelContent_os_build_check;
+        internal TextBox txt_Var_dotnetVersioninfo;
+        internal TextBox txt_Var_dotnetVersioninfoContent;
+        internal TextBox txt_ipadressinfo;
+        internal TextBox txt_ipadressinfoContent;
+        internal TextBox txt_hostnameLabel;
+        internal TextBox txt_hostnameLabelContent;
+        internal TextBox txt_usernameLabel;
+        internal TextBox txt_usernameLabelContent;
+        internal TextBox txt_pcinfo_darkmodeinfo;
+        internal TextBox txt_pcinfo_darkmodeinfoContent;
+        internal TextBox txt_pcinfo_logginginfo;
+        internal TextBox txt_pcinfo_logginginfoContent;
+        internal TextBlock txt_osstarttime;
+        internal TextBox txt_osstarttimeContent;
+        internal TextBox txt_appstarttime;
+        internal TextBox txt_appstarttimeContent;
+        internal TextBox txt_SystemDirectory;
+        internal TextBox txt_SystemDirectoryContent;
+        internal TextBox txt_CurrentVerzeichnis;
+        internal TextBox txt_CurrentVerzeichnisContent;
+        internal Grid border_pcinfo_hwInfo_grid;
+        internal Border border_pcinfo_hwInfo;
+        internal TextBox txt_pc_info_hardware;
+        internal TextBox txt_pc_info_hardware_cpu_name;
+        internal TextBox txt_pc_info_hardware_cpu_nameContent;
+        internal TextBox txt_pc_info_hardware_cpu_architecture;
+        internal TextBox txt_pc_info_hardware_cpu_architectureContent;
+        internal TextBox txt_pc_info_hardware_cpu_socket;
+        internal TextBox txt_pc_info_hardware_cpu_socketContent;
+        internal TextBox txt_cpuCoreLabel;
+        internal TextBox txt_cpuCoreLabelContent;
+        internal TextBox txt_pc_info_hardware_ram;
+        internal TextBox txt_pc_info_hardware_ramContent;
+        internal TextBox txt_pc_info_hardware_baseboard_name;
+        internal TextBox txt_pc_info_hardware_baseboard_nameContent;
+        internal TextBox txt_pc_info_hardware_baseboard_bios;
+        internal TextBox txt_pc_info_hardware_baseboard_biosContent;
+        internal TextBox txt_pc_info_hardware_gpu_name;
+        internal TextBox txt_pc_info_hardware_gpu_nameContent;
+        internal TextBox txtDisplayRes;
+        internal TextBox txtDisplayResContent;
+        internal Grid tb_pcinfo_border_ids_grid;
+        internal Border tb_pcinfo_border_ids;
+        internal TextBox txt_pc_info_hardwareIDs_info;
+        internal TextBox txt_hardwareId;
+        internal TextBox txt_hardwareIdContent;
+        internal TextBox txtProcessorId;
+        internal TextBox txtProcessorIdContent;
+        internal TextBox txtHardDriveId;
+        internal TextBox txtHardDriveIdContent;
+        internal TextBox txtMotherboardId;
+        internal TextBox txtMotherboardIdContent;
+
+        #endregion
+
+        #region Monitoring tab
+
+        internal TabItem Tab_Monitoring;
+        internal WrapPanel wrappannel_monitoring_allcontent;
+        internal Grid wrappannel_monitoring_allcontent_border_grid;
+        internal Border wrappannel_monitoring_allcontent_border;
+        internal Label label_monitoring;
+        internal Border servermonitoring_textblock_supported_os_border;
+        internal Border servermonitoring_textblock_supported_os_leftcolor;
+        internal TextBlock servermonitoring_textblock_supported_os_icon;
+        internal TextBlock servermonitoring_textblock_supported_os;
+        internal TextBlock tb_monitoring_label_startmonitoring;
+        internal Button Button_start_monitoring;
+        internal TextBlock tb_monitoring_label_openlogs;
+        internal ComboBox ComboBox_logs;
+        internal WrapPanel stackpanel_monitoring_openlogspanel_buttons;
+        internal Button ComboBox_logs_run;
+
+        #endregion
+
+        #region File manager tab
+
+        internal TabItem Tab_AdmiFile;
+        internal Grid Tb_dashboard_wrappannel_FileManger_grid;
+        internal Border Tb_dashboard_wrappannel_FileManger;
+        internal Grid Tb_AdmiFile_header_grid;
+        internal WrapPanel Tb_dashboard_wrappannel_FileManger_module_icon;
+        internal TextBlock Tb_dashboard_wrappannel_FileManger_warning_text;
+        internal TextBlock Tb_dashboard_wrappannel_FileManger_warning_text_keybinding;
+        internal TextBlock LeftDriveBox_label;
+        internal TextBlock LeftPathBox_label;
+        internal ComboBox LeftDriveComboBox;
+        internal TextBox LeftPathBox;
+        internal Button AdmiFile_button_leftpath_up;
+        internal DataGrid LeftFileDataGrid;
+        internal Button CopyButton;
+        internal Button MoveButton;
+        internal Button FileDeleteButton;
+        internal Button FileRenameButton;
+        internal TextBlock RightDriveBox_label;
+        internal TextBlock RightPathBox_label;
+        internal ComboBox RightDriveComboBox;
+        internal TextBox RightPathBox;
+        internal Button AdmiFile_button_rightpath_up;
+        internal DataGrid RightFileDataGrid;
+
+        #endregion
+
+        #region App deployment tab
+
+        internal TabItem Tab_AppDeploy;
+        internal Grid KRB_AppDeploy_Main_Border_grid;
+        internal Border KRB_AppDeploy_Main_Border;
+        internal Label label_software;
+        internal Border AppDeploy_header_infolabel_icon_row0_leftcolor;
+        internal TextBlock AppDeploy_header_infolabel_icon;
+        internal TextBlock AppDeploy_header_infolabel_systemarch_text;
+        internal TextBlock AppDeploy_header_infolabel_packagelanguage_text;
+        internal ComboBox ComboBox_installapps;
+        internal Button Button_ComboBox_installapps_run;
+        internal TextBlock Button_ComboBox_installapps_run_icon;
+        internal System.Windows.Media.ScaleTransform ScaleTransformAppDeploy;
+        internal System.Windows.Media.RotateTransform RotateTransformLadeKreisAppDeploy;
+        internal TextBlock Button_ComboBox_installapps_run_text;
+        internal TextBlock textblock_appdeploy_downloadstatus;
+        internal ProgressBar KRB_AppDeploy_downloadstatus_progressBar;
+        internal Grid KRB_AppDeploy_InstallStatus_Border_grid;
+        internal Border KRB_AppDeploy_InstallStatus_Border;
+        internal TextBlock textblock_appdeploy_installstatus;
+        internal TextBox logTextBox;
+
+        #endregion
+
+        #region AD control tab
+
+        internal TabItem Tab_AD_Control;
+        internal WrapPanel stackpanel_adcontrol_allcontent;
+        internal Grid stackpanel_adcontrol_new_grid;
+        internal Border stackpanel_adcontrol_new;
+        internal Label label_adcontrol;
+        internal Border stackpanel_adcontrol_new_textblock_supported_os_border;
+        internal Border stackpanel_adcontrol_new_textblock_supported_os_leftcolor;
+        internal TextBlock stackpanel_adcontrol_new_textblock_supported_os_icon;
+        internal TextBlock stackpanel_adcontrol_new_textblock_supported_os;
+        internal TextBlock tb_adcontrol_label_userfunctions;
+        internal WrapPanel stackpanel_adcontrol_new_buttons_userfunctions;
+        internal Button Button_createaduser;
+        internal Button Button_adcontrol_user_delete;
+        internal Button Button_adcontrol_user_unlock;
+        internal Button Button_adcontrol_user_pwdreset;
+        internal TextBlock tb_adcontrol_label_systemfunctions;
+        internal WrapPanel stackpanel_adcontrol_new_buttons_systemfunctions;
+        internal Button Button_adcontrol_pxe_activation;
+        internal Button Button_adcontrol_remoteshutdown;
+
+        #endregion
+
+        #region Automations tab
+
+        internal TabItem Tab_Automations;
+        internal WrapPanel stackpanel_automations_allcontent;
+        internal Grid stackpanel_automations_allcontent_border_grid;
+        internal Border stackpanel_automations_allcontent_border;
+        internal Label label_automations;
+        internal TextBlock Tb_automations_content_header_infotext;
+        internal TextBlock Tb_automations_content_label;
+        internal TextBlock Tb_settings_content_Dashboard_localsystemstate_writelogfiles_icon;
+        internal TextBlock Tb_settings_content_Dashboard_localsystemstate_writelogfiles_label;
+        internal TextBlock Tb_settings_content_Dashboard_localsystemstate_writelogfiles_desc;
+        internal CheckBox Tb_settings_content_Dashboard_localsystemstate_writelogfiles_checkbox;
+        internal TextBlock Tb_settings_content_autoappupdate_icon;
+        internal TextBlock Tb_settings_content_autoappupdate_label;
+        internal TextBlock Tb_settings_content_autoappupdate_desc;
+        internal CheckBox Tb_settings_content_autoappupdate_checkbox;
+        internal TextBlock Tb_settings_content_AutoSwitchDarkMode_icon;
+        internal TextBlock Tb_settings_content_AutoSwitchDarkMode_label;
+        internal TextBlock Tb_settings_content_AutoSwitchDarkMode_desc;
+        internal TextBox Tb_settings_content_AutoSwitchDarkMode_inputStartTime;
+        internal TextBlock Tb_settings_content_AutoSwitchDarkMode_spacer;
+        internal TextBox Tb_settings_content_AutoSwitchDarkMode_inputEndTime;
+        internal Button Tb_settings_content_AutoSwitchDarkMode_input_savebutton;
+        internal CheckBox Tb_settings_content_AutoSwitchDarkMode_checkbox;
+        internal TextBlock Tb_settings_content_AutoSetDisplayBrightness_icon;
+        internal TextBlock Tb_settings_content_AutoSetDisplayBrightness_label;
+        internal TextBlock Tb_settings_content_AutoSetDisplayBrightness_desc;
+        internal TextBox Tb_settings_content_AutoSetDisplayBrightness_inputStartTime;
+        internal TextBlock Tb_settings_content_AutoSetDisplayBrightness_spacer;
+        internal TextBox Tb_settings_content_AutoSetDisplayBrightness_inputEndTime;
+        internal TextBlock Tb_settings_content_AutoSetDisplayBrightness_spacer2;
+        internal TextBox Tb_settings_content_AutoSetDisplayBrightness_inputDisplayNormalBrightnessLevel;
+        internal TextBlock Tb_settings_content_AutoSetDisplayBrightness_percent1;
+        internal TextBlock Tb_settings_content_AutoSetDisplayBrightness_spacer4;
+        internal TextBlock Tb_settings_content_AutoSetDisplayBrightness_spacer3;
+        internal TextBox Tb_settings_content_AutoSetDisplayBrightness_inputDisplayDimmingLevel;
+        internal TextBlock Tb_settings_content_AutoSetDisplayBrightness_percent2;
+        internal Button Tb_settings_content_AutoSetDisplayBrightness_input_savebutton;
+        internal CheckBox Tb_settings_content_AutoSetDisplayBrightness_checkbox;
+
+        #endregion
+
+        #region Beta features tab
+
+        internal TabItem Tab_Beta_features;
+        internal WrapPanel stackpanel_betafeatures_allcontent;
+        internal Grid stackpanel_betafeatures_allcontent_grid;
+        internal Border stackpanel_betafeatures_allcontent_border;
+        internal WrapPanel wrappanel_betafeatures;
+        internal Label label_betafeatures;
+        internal TextBlock wrappanel_betafeatures_desc_text;
+        internal Border Betafeatures_header_infolabel_icon_row0_leftcolor;
+        internal TextBlock Betafeatures_header_infolabel_icon_row0;
+        internal TextBlock Betafeatures_header_infolabel_icon_row0_text_headline;
+        internal TextBlock Betafeatures_header_infolabel_icon_row0_text_subtext;
+        internal TextBlock tb_betafeatures_new_features_label;
+        internal Button Button_pc_control_restart_into_uefi;
+        internal TextBlock tb_betafeatures_activated_features_label;
+        internal TextBlock tb_betafeatures_activated_features_content;
+
+        #endregion
+
+        #region Developer tab
+
+        internal TabItem Tab_Dev_page;
+        internal WrapPanel stackpanel_devtab_allcontent;
+        internal Grid stackpanel_devtab_allcontent_grid;
+        internal Border stackpanel_devtab_allcontent_border;
+        internal Label label_devpage;
+        internal Border DevTab_header_infolabel_icon_row0_leftcolor;
+        internal TextBlock DevTab_header_infolabel_icon_row0;
+        internal TextBlock DevTab_header_infolabel_icon_row0_text_headline;
+        internal TextBlock tb_devpage_label_ExceptionButtons;
+        internal Button Button_devpage_CauseGeneralException;
+        internal Button Button_devpage_CauseNullReferenceException;
+        internal Button Button_devpage_CauseDivideByZeroException;
+        internal Button Button_devpage_CauseArgumentException;
+        internal Button Button_devpage_CauseFileNotFoundException;
+        internal Button Button_devpage_CauseIndexOutOfRangeException;
+        internal Button Button_devpage_CauseKeyNotFoundException;
+        internal Button Button_devpage_CauseFormatException;
+        internal TextBlock tb_betafeatures_newshortcuts_label;
+        internal Button Button_ShowCustomMessageBox;
+        internal Button Button_ShowDefaultMessageBox;
+        internal Button Button_ShowExampleProgressWindows;
+        internal Button StartButton;
+        internal TextBlock LoadingText;
+        internal System.Windows.Media.ScaleTransform ScaleTransform;
+        internal System.Windows.Media.RotateTransform RotateTransformLadeKreis;
+        internal ProgressBar LoadingProgressBar;
+        internal TextBlock tb_betafeatures_testnotifications_label;
+        internal Button Button_sendTestNotification;
+        internal Button Button_border_bottom_send500TestNotification;
+        internal TextBlock tb_devpage_label_license_actions;
+        internal Button Button_devpage_EncryptLicenseFile;
+
+        #endregion
+
+        #region Settings tab
+
+        internal TabItem Tab_Settings;
+        internal WrapPanel stackpanel_settings_allcontent;
+        internal Grid stackpanel_settings_allcontent_grid;
+        internal Border stackpanel_settings_allcontent_border;
+        internal Label label_settings;
+        internal TextBlock Tb_settings_content_header_infotext;
+        internal TextBlock textblock_settings_settingsfilepathtext_info_tooltip;
+        internal TextBlock Tb_settings_content_applanguage_icon;
+        internal TextBlock Tb_settings_content_applanguage_label;
+        internal TextBlock Tb_settings_content_applanguage_desc;
+        internal Border RestartBorder;
+        internal ComboBox LanguageSelector;
+        internal TextBlock Tb_settings_content_betafeatures_icon;
+        internal TextBlock Tb_settings_content_betafeatures_label;
+        internal TextBlock Tb_settings_content_betafeatures_desc;
+        internal CheckBox Tb_settings_content_betafeatures_checkbox;
+        internal TextBlock Tb_settings_content_expertmode_icon;
+        internal TextBlock Tb_settings_content_expertmode_label;
+        internal TextBlock Tb_settings_content_expertmode_desc;
+        internal CheckBox Tb_settings_content_expertmode_checkbox;
+        internal TextBlock Tb_settings_content_enable_online_services_icon;
+        internal TextBlock Tb_settings_content_enable_online_services_label;
+        internal TextBlock Tb_settings_content_enable_online_services_desc;
+        internal CheckBox Tb_settings_content_enable_online_services_checkbox;
+        internal TextBlock Tb_settings_content_appautostart_icon;
+        internal TextBlock Tb_settings_content_appautostart_label;
+        internal TextBlock Tb_settings_content_appautostarte_desc;
+        internal ComboBox Tb_settings_content_appautostart_combobox;
+        internal TextBlock Tb_settings_content_StartAppMinimized_icon;
+        internal TextBlock Tb_settings_content_StartAppMinimized_label;
+        internal TextBlock Tb_settings_content_StartAppMinimized_desc;
+        internal CheckBox Tb_settings_content_StartAppMinimized_checkbox;
+        internal TextBlock Tb_settings_content_AppStayOpenInBackground_icon;
+        internal TextBlock Tb_settings_content_AppStayOpenInBackground_label;
+        internal TextBlock Tb_settings_content_AppStayOpenInBackground_desc;
+        internal CheckBox Tb_settings_content_AppStayOpenInBackground_checkbox;
+        internal TextBlock Tb_settings_content_Minimize_to_tray_icon;
+        internal TextBlock Tb_settings_content_Minimize_to_tray_label;
+        internal TextBlock Tb_settings_content_Minimize_to_tray_desc;
+        internal CheckBox Tb_settings_content_Minimize_to_tray_checkbox;
+        internal TextBlock Tb_settings_content_username_icon;
+        internal TextBlock Tb_settings_content_username_label;
+        internal TextBlock Tb_settings_content_username_desc;
+        internal TextBox Tb_settings_content_username_input;
+        internal Button Tb_settings_content_username_savebutton;
+        internal TextBlock Tb_settings_content_theme_icon;
+        internal TextBlock Tb_settings_content_theme_label;
+        internal TextBlock Tb_settings_content_theme_desc;
+        internal ComboBox ComboBox_theme_settingstab;
+        internal TextBlock Tb_settings_content_SwitchAppThemeOnSystemDarkModeState_icon;
+        internal TextBlock Tb_settings_content_SwitchAppThemeOnSystemDarkModeState_label;
+        internal TextBlock Tb_settings_content_SwitchAppThemeOnSystemDarkModeState_desc;
+        internal CheckBox Tb_settings_content_SwitchAppThemeOnSystemDarkModeState_checkbox;
+        internal TextBlock Tb_settings_content_UseNewDarkThemeColorsForWin11Mica_icon;
+        internal TextBlock Tb_settings_content_UseNewDarkThemeColorsForWin11Mica_label;
+        internal TextBlock Tb_settings_content_UseNewDarkThemeColorsForWin11Mica_desc;
+        internal CheckBox Tb_settings_content_UseNewDarkThemeColorsForWin11Mica_checkbox;
+        internal TextBlock Tb_settings_content_resetsettings_icon;
+        internal TextBlock Tb_settings_content_resetsettings_label;
+        internal TextBlock Tb_settings_content_resetsettings_desc;
+        internal Button Tb_settings_content_resetsettings_button;
+
+        #endregion
+
+        #region Help tab
+
+        internal TabItem Tab_Help;
+        internal StackPanel stackpanel_helptab_allcontent;
+        internal Grid border_help_aboutthisapp_grid;
+        internal Border border_help_aboutthisapp;
+        internal WrapPanel wp_help;
+        internal TextBlock tb_help;
+        internal TextBlock tb_help_text;
+        internal Grid wrappanel_help_TabsAndVersioninfo;
+        internal ColumnDefinition helpcol0;
+        internal ColumnDefinition helpcol1;
+        internal ColumnDefinition helpcol2;
+        internal RowDefinition helprow1;
+        internal Grid border_help_Tabsinfo_grid;
+        internal Border border_help_Tabsinfo;
+        internal Grid grid_help_Tabsinfo;
+        internal RowDefinition grid_help_Tabsinfo_Row_AdmiFile;
+        internal RowDefinition grid_help_Tabsinfo_Row_Software;
+        internal RowDefinition grid_help_Tabsinfo_Row_betafeatures;
+        internal TextBlock textblock_help_tabs;
+        internal TextBlock wrappanel_help_TabsAndVersioninfo_betafeatures_title;
+        internal TextBlock wrappanel_help_TabsAndVersioninfo_betafeatures_text;
+        internal Grid border_help_Versioninfo_grid;
+        internal Border border_help_Versioninfo;
+        internal RowDefinition border_help_Versioninfo_Grid_Rows_LicenseFile;
+        internal RowDefinition border_help_Versioninfo_Grid_Rows_AppDeploy;
+        internal RowDefinition border_help_Versioninfo_Grid_Rows_AppDeployData;
+        internal RowDefinition border_help_Versioninfo_Grid_Rows_AdmiFile;
+        internal RowDefinition border_help_Versioninfo_Grid_Rows_AdmiBot;
+        internal TextBlock textblock_product_name;
+        internal Button Button_OpenInfoDialog;
+        internal TextBlock textblock_creator_name;
+        internal TextBlock textblock_version_number_IxnoVio_table_column1;
+        internal TextBlock textblock_version_number_IxnoVio_table_column2;
+        internal TextBlock textblock_version_number_IxnoVio_table_column3;
+        internal TextBlock textblock_version_number_IxnoVio_name;
+        internal TextBlock textblock_version_number_IxnoVio_type;
+        internal TextBlock textblock_version_number_IxnoVio_version;
+        internal TextBlock textblock_version_number_gui_name;
+        internal TextBlock textblock_version_number_gui_type;
+        internal TextBlock textblock_version_number_gui_version;
+        internal TextBlock textblock_version_number_admicore_name;
+        internal TextBlock textblock_version_number_admicore_type;
+        internal TextBlock textblock_version_number_admicore_version;
+        internal TextBlock textblock_version_number_licensefile_name;
+        internal TextBlock textblock_version_number_licensefile_type;
+        internal TextBlock textblock_version_number_licensefile_version;
+        internal TextBlock textblock_version_number_monitoring_name;
+        internal TextBlock textblock_version_number_monitoring_type;
+        internal TextBlock textblock_version_number_monitoring_version;
+        internal TextBlock textblock_version_number_krb_appdeploy_name;
+        internal TextBlock textblock_version_number_krb_appdeploy_type;
+        internal TextBlock textblock_version_number_krb_appdeploy_version;
+        internal TextBlock textblock_version_number_krb_appdeploy_files_name;
+        internal TextBlock textblock_version_number_krb_appdeploy_files_type;
+        internal TextBlock textblock_version_number_krb_appdeploy_files_version;
+        internal TextBlock textblock_version_number_ad_control_name;
+        internal TextBlock textblock_version_number_ad_type;
+        internal TextBlock textblock_version_number_ad_control_version;
+        internal TextBlock textblock_version_number_AdmiFile_name;
+        internal TextBlock textblock_version_number_AdmiFile_type;
+        internal TextBlock textblock_version_number_AdmiFile_version;
+        internal TextBlock textblock_version_number_AdmiBot_name;
+        internal TextBlock textblock_version_number_AdmiBot_type;
+        internal TextBlock textblock_version_number_AdmiBot_version;
+        internal Grid border_helptab_contact_grid;
+        internal Border border_helptab_contact;
+        internal WrapPanel WrapPanel_helptab_contact;
+        internal TextBlock textblock_contact_label;
+        internal Border textblock_contact_icon;
+        internal Button Button_OpenPrivacyPolicy;
+        internal Border WrapPanel_helptab_contact_spacerline;
+        internal WrapPanel WrapPanel_helptab_contact_row1;
+        internal TextBlock textblock_contact_text;
+        internal TextBlock textblock_contact_mailadress;
+        internal TextBlock textblock_contact_text_after;
+        internal WrapPanel WrapPanel_helptab_contact_desc;
+        internal TextBlock textblock_contact_desc;
+
+        #endregion
+
+        #region First setup
+
+        internal ScrollViewer scrollviewer_firstsetup_landingpage;
+        internal Grid grid_firstsetup_landingpage_allcontent;
+        internal Border FirstSetup_landingpage_MainBorder;
+        internal WrapPanel FirstSetup_landingpage_MainBorder_desc;
+        internal WrapPanel tb_firstsetup_landingpage_wrappannel_header;
+        internal WrapPanel tb_firstsetup_landingpage_wrappannel_header_applogo;
+        internal Border tb_firstsetup_landingpage_wrappannel_border_header_applogo;
+        internal WrapPanel tb_firstsetup_landingpage_wrappannel_header_title;
+        internal TextBlock firstsetup_landingpage_app_title;
+        internal ComboBox LanguageSelector_Firstsetup;
+        internal WrapPanel Wrappanel_FirstSetup_FeaturePresentation;
+        internal TextBlock FirstSetup_FeaturePresentation_KRBAppDeploy_Point;
+        internal TextBlock FirstSetup_FeaturePresentation_KRBAppDeploy_Desc;
+        internal Button Button_firstsetup_landingpage_nextpage;
+        internal ScrollViewer firstsetup_scrollviewer;
+        internal Grid grid_firstsetup_allcontent;
+        internal Border FirstSetup_MainBorder;
+        internal Border tb_firstsetup_settings_wrappannel_border_header_applogo;
+        internal TextBlock tb_firstsetup_desc_text;
+        internal TextBox username_input_firstsetup;
+        internal TextBlock username_input_firstsetup_error;
+        internal ComboBox ComboBox_theme;
+        internal TextBlock Tb_settings_content_enable_online_services_desc_firstsetup;
+        internal CheckBox Tb_settings_content_enable_online_services_checkbox_firstsetup;
+        internal TextBlock Tb_settings_content_appautostarte_desc_firstsetup;
+        internal ComboBox Tb_settings_content_appautostart_combobox_firstsetup;
+        internal Button Button_closeFirstSetupWindow;
+
+        #endregion
+
+        #region Popups and overlays
+
+        internal Popup AdmiBotPopup;
+        internal Border AdmiBotPopup_border;
+        internal TextBlock AdmiBotPopup_header_icon;
+        internal TextBlock AdmiBotPopup_header_label;
+        internal TextBlock AdmiBotPopup_header_label_versionnumber_label;
+        internal TextBlock AdmiBotPopup_header_label_versionnumber;
+        internal Button ClearAdmiBotOutput;
+        internal Border AdmiBotPopup_label_spacer;
+        internal RichTextBox ChatOutput;
+        internal TextBox UserInput;
+        internal Button SendButton;
+        internal Popup MessagePopup;
+        internal Border MessagePopup_border;
+        internal TextBlock MessagePopup_label_NotificationNumber;
+        internal Button Button_border_bottom_updatemessage;
+        internal Button ClearNotificationPopup;
+        internal Border MessagePopup_label_spacer;
+        internal ListView MessageList;
+        internal Border border_tutorial;
+        internal ScrollViewer ScrollViewer_border_tutorial;
+        internal Grid grid_tutorial_usageinfo;
+        internal Rectangle border_tutorial_usageinfo;
+        internal Grid grid_tutorial_usageinfo_columns;
+        internal Button border_tutorial_closeButton;
+
+        #endregion
+
+        /// <summary>
+        /// Builds the named elements of the main window and wires their events.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            BuildTitleBar();
+            BuildDashboardTab();
+            BuildToolsTab();
+            BuildPcInfoTab();
+            BuildMonitoringTab();
+            BuildFileManagerTab();
+            BuildAppDeployTab();
+            BuildAdControlTab();
+            BuildAutomationsTab();
+            BuildBetaFeaturesTab();
+            BuildDevTab();
+            BuildSettingsTab();
+            BuildHelpTab();
+            BuildFirstSetup();
+            BuildPopups();
+
+            Content = RootGrid;
+        }
+
+        /// <summary>
+        /// Adds a child element to a panel and returns it.
+        /// </summary>
+        private static T Add<T>(Panel parent, T child) where T : UIElement
+        {
+            // Children.Add throws if the child already has a parent, so each element can be passed
+            // here only once.
+            parent.Children.Add(child);
+            // Returning the child lets a field be assigned and the element attached in one
+            // expression.
+            return child;
+        }
+
+        /// <summary>
+        /// Builds the title bar, the tab control and the tab bar buttons.
+        /// </summary>
+        private void BuildTitleBar()
+        {
+            // The order of the Build calls matters: this method creates RootGrid and tabControl,
+            // and every later step attaches to one of them, so it must run first.
+            RootGrid = new Grid();
+            Win11MicaRootGridRow = new RowDefinition();
+            // Row 0 holds the title bar. Its TextBlock and buttons get no Grid.SetRow, so they
+            // stay in this row.
+            RootGrid.RowDefinitions.Add(Win11MicaRootGridRow);
+            // Row 1 holds the tab control and everything that overlays it.
+            RootGrid.RowDefinitions.Add(new RowDefinition());
+
+            Titlebar_Text = Add(RootGrid, new TextBlock());
+
+            var minimizeButton = Add(RootGrid, new Button());
+            // This button and the close button below are kept only as locals. They are reached
+            // through their Click handlers, never by name.
+            minimizeButton.Click += Minimize_Click;
+
+            BtnMaximize = Add(RootGrid, new Button());
+            BtnMaximize.Click += Maximize_Click;
+
+            var closeButton = Add(RootGrid, new Button());
+            closeButton.Click += Close_Click;
+
+            // Tabs are added to this control in the order the Build methods run. Moving a Build
+            // call changes the tab index order.
+            tabControl = Add(RootGrid, new TabControl());
+            Grid.SetRow(tabControl, 1);
+            // SelectionChanged bubbles, so it also fires for ComboBoxes and DataGrids inside the
+            // tabs. It is not limited to tab switches.
+            tabControl.SelectionChanged += TabControl_SelectionChanged;
+
+            // App logo and title
+            Tb_dashboard_wrappannel_header_applogo = Add(RootGrid, new StackPanel());
+            Grid.SetRow(Tb_dashboard_wrappannel_header_applogo, 1);
+            Tb_dashboard_border_header_applogo = Add(Tb_dashboard_wrappannel_header_applogo, new Border());
+            // The chained assignment stores the new Grid in the field and sets it as the Border's
+            // only child in one step.
+            Tb_dashboard_border_header_applogo.Child = Tb_dashboard_grid_header_applogo = new Grid();
+            AppLogoImage = Add(Tb_dashboard_grid_header_applogo, new Image());
+            dashboard_app_title = Add(Tb_dashboard_wrappannel_header_applogo, new TextBlock());
+
+            // Left tab bar buttons
+            stackpanel_tabbar_buttons_left = Add(RootGrid, new StackPanel());
+            Grid.SetRow(stackpanel_tabbar_buttons_left, 1);
+            ShowMessagesButton = Add(stackpanel_tabbar_buttons_left, new Button());
+            ShowMessagesButton.Click += ShowMessagesButton_Click;
+            // The button content is a panel, so the counter badge below can sit inside the button.
+            ShowMessagesButton.Content = wrappanel_ShowMessagesButton_label = new StackPanel();
+            NotificationBellButton_CurrentNumber_border = Add(wrappanel_ShowMessagesButton_label, new Border());
+            // The counter text is kept in a field so it can be updated without walking the visual
+            // tree.
+            NotificationBellButton_CurrentNumber_border.Child = NotificationBellButton_CurrentNumber = new TextBlock();
+            ShowAdmiBotButton = Add(stackpanel_tabbar_buttons_left, new Button());
+            ShowAdmiBotButton.Click += ShowAdmiBotButton_Click;
+
+            // Right tab bar buttons
+            stackpanel_tabbar_buttons_right = Add(RootGrid, new StackPanel());
+            Grid.SetRow(stackpanel_tabbar_buttons_right, 1);
+            Button_Open_Tab_Help = Add(stackpanel_tabbar_buttons_right, new Button());
+            Button_Open_Tab_Help.Click += Button_Open_Tab_Help_Click;
+            Button_Open_Tab_Settings = Add(stackpanel_tabbar_buttons_right, new Button());
+            Button_Open_Tab_Settings.Click += Button_Open_Tab_Settings_Click;
+        }
+
+        /// <summary>
+        /// Builds the dashboard tab with header, usage widgets and disk panel.
+        /// </summary>
+        private void BuildDashboardTab()
+        {
+            // This is the first TabItem added, so the dashboard is index 0 of tabControl.
+            tabControl.Items.Add(Tab_Dashboard = new TabItem());
+            Tab_Dashboard.Content = ScrollViewer_Tab_Dashboard = new ScrollViewer();
+            ScrollViewer_Tab_Dashboard.Content = Tb_dashboard_wrappannel_all = new WrapPanel();
+
+            // Header
+            Tb_dashboard_wrappannel_border_header_grid = Add(Tb_dashboard_wrappannel_all, new Grid());
+            Tb_dashboard_wrappannel_border_header = Add(Tb_dashboard_wrappannel_border_header_grid, new Border());
+            Tb_dashboard_wrappannel_border_header.Child = Tb_dashboard_wrappannel_header = new Grid();
+            Tb_dashboard_wrappannel_header_time = Add(Tb_dashboard_wrappannel_header, new WrapPanel());
+            dashboard_time = Add(Tb_dashboard_wrappannel_header_time, new TextBlock());
+            txtblock_time = Add(Tb_dashboard_wrappannel_header_time, new TextBlock());
+            Button_dashboard_appupdate_icon = Add(Tb_dashboard_wrappannel_header_time, new Button());
+            Button_dashboard_appupdate_icon.Click += Button_dashboard_appupdate_icon_Click;
+            txtblock_dashboard_appupdate_label = Add(Tb_dashboard_wrappannel_header_time, new TextBlock());
+            txtblock_dashboard_appupdate = Add(Tb_dashboard_wrappannel_header_time, new TextBlock());
+            txtblock_username = Add(Tb_dashboard_wrappannel_header, new TextBlock());
+            Tb_dashboard_wrappannel_header_buttons_wrappannel = Add(Tb_dashboard_wrappannel_header, new WrapPanel());
+            Button_app_restart = Add(Tb_dashboard_wrappannel_header_buttons_wrappannel, new Button());
+            Button_app_restart.Click += Button_app_restart_Click;
+            Button_run_app_as_admin = Add(Tb_dashboard_wrappannel_header_buttons_wrappannel, new Button());
+            Button_run_app_as_admin.Click += Button_run_app_as_admin_Click;
+            Tb_dashboard_wrappannel_header_license = Add(Tb_dashboard_wrappannel_header, new WrapPanel());
+            txtblock_license_status_text = Add(Tb_dashboard_wrappannel_header_license, new TextBlock());
+            Button_border_bottom_sendfeedback = Add(Tb_dashboard_wrappannel_header, new Button());
+            Button_border_bottom_sendfeedback.Click += Button_border_bottom_sendfeedback_Click;
+            Button_open_discord_server_invitation = Add(Tb_dashboard_wrappannel_header, new Button());
+            Button_open_discord_server_invitation.Click += Button_open_discord_server_invitation_Click;
+
+            // Dev mode warning box
+            Dashboard_DevModeWarningBox_grid = Add(Tb_dashboard_wrappannel_all, new Grid());
+            Dashboard_DevModeWarningBox = Add(Dashboard_DevModeWarningBox_grid, new Border());
+            Dashboard_DevModeWarningBox.Child = Dashboard_DevModeWarningBox_header_infolabel_icon_row0 = new TextBlock();
+
+            // Usage info top
+            Tb_dashboard_wrappannel_header_appupdate_border_all_grid = Add(Tb_dashboard_wrappannel_all, new Grid());
+            Tb_dashboard_wrappannel_header_appupdate_border_all = Add(Tb_dashboard_wrappannel_header_appupdate_border_all_grid, new Border());
+            // Size changes of this border are observed directly, so its handler runs on every
+            // relayout of the usage header. That includes each resize of the window.
+            Tb_dashboard_wrappannel_header_appupdate_border_all.SizeChanged += Tb_dashboard_wrappannel_header_appupdate_border_all_SizeChanged;
+            Tb_dashboard_wrappannel_header_appupdate_border_all.Child = Tb_dashboard_grid_usageinfo_top = new Grid();
+            Tb_dashboard_wrappanel_usageinfo_top_label = Add(Tb_dashboard_grid_usageinfo_top, new StackPanel());
+            Tb_dashboard_wrappanel_usageinfo_top_pctype_text = Add(Tb_dashboard_wrappanel_usageinfo_top_label, new TextBlock());
+            Tb_dashboard_wrappanel_usageinfo_top_pctype = Add(Tb_dashboard_grid_usageinfo_top, new WrapPanel());
+
+            // Energy mode
+            Tb_dashboard_wrappanel_usageinfo_top_energymode_wrappanel = Add(Tb_dashboard_wrappanel_usageinfo_top_pctype, new WrapPanel());
+            Tb_dashboard_wrappanel_usageinfo_top_energymode_text = Add(Tb_dashboard_wrappanel_usageinfo_top_energymode_wrappanel, new TextBlock());
+            Button_Dashboard_energymode_PowerSaver = Add(Tb_dashboard_wrappanel_usageinfo_top_energymode_wrappanel, new Button());
+            Button_Dashboard_energymode_PowerSaver.Click += Button_Dashboard_energymode_PowerSaver_Click;
+            Button_Dashboard_energymode_Balanced = Add(Tb_dashboard_wrappanel_usageinfo_top_energymode_wrappanel, new Button());
+            Button_Dashboard_energymode_Balanced.Click += Button_Dashboard_energymode_Balanced_Click;
+            Button_Dashboard_energymode_HighPerformance = Add(Tb_dashboard_wrappanel_usageinfo_top_energymode_wrappanel, new Button());
+            Button_Dashboard_energymode_HighPerformance.Click += Button_Dashboard_energymode_HighPerformance_Click;
+
+            // Brightness
+            Monitor_Brightness = Add(Tb_dashboard_wrappanel_usageinfo_top_pctype, new StackPanel());
+            txtblock_ComboBox_brightness = Add(Monitor_Brightness, new TextBlock());
+            ComboBox_brightness = Add(Monitor_Brightness, new ComboBox());
+            // The same wheel handler is attached to every ComboBox that sits inside a scrollable
+            // area. Any new ComboBox placed in such a spot needs it too.
+            ComboBox_brightness.PreviewMouseWheel += ComboBox_PreviewMouseWheel_stopScrolling;
+            // SelectionChanged also fires when code sets SelectedIndex or SelectedItem. Populating
+            // this box later runs the handler too.
+            ComboBox_brightness.SelectionChanged += ComboBox_brightness_SelectionChanged;
+
+            // Dark mode
+            Dashboard_DarkMode_Stackpanel = Add(Tb_dashboard_wrappanel_usageinfo_top_pctype, new StackPanel());
+            Dashboard_DarkMode_stackpanel_label = Add(Dashboard_DarkMode_Stackpanel, new TextBlock());
+            Button_pcsettings_change_darkmode = Add(Dashboard_DarkMode_Stackpanel, new Button());
+            Button_pcsettings_change_darkmode.Click += Button_pcsettings_change_darkmode_Click;
+            Button_pcsettings_change_darkmode.Content = Button_pcsettings_change_darkmode_text = new TextBlock();
+
+            // Usage log checkbox
+            Tb_dashboard_wrappanel_usageinfo_top_rightside = Add(Tb_dashboard_grid_usageinfo_top, new StackPanel());
+            Tb_dashboard_wrappanel_usageinfo_top_checkbox = Add(Tb_dashboard_wrappanel_usageinfo_top_rightside, new StackPanel());
+            Tb_dashboard_writeusagelogs_checkbox = Add(Tb_dashboard_wrappanel_usageinfo_top_checkbox, new CheckBox());
+            // WPF raises Checked and Unchecked when IsChecked is set from code as well. Any code
+            // that restores this box from stored settings also runs these handlers.
+            Tb_dashboard_writeusagelogs_checkbox.Checked += Tb_dashboard_writeusagelogs_checkbox_Checked;
+            Tb_dashboard_writeusagelogs_checkbox.Unchecked += Tb_dashboard_writeusagelogs_checkbox_Unchecked;
+            Tb_dashboard_writeusagelogs_info = Add(Tb_dashboard_wrappanel_usageinfo_top_checkbox, new TextBlock());
+            textblock_writelogs_text_info_tooltip = Add(Tb_dashboard_wrappanel_usageinfo_top_checkbox, new TextBlock());
+            txtblock_dashboard_usageinfo_intervalinfo = Add(Tb_dashboard_wrappanel_usageinfo_top_rightside, new TextBlock());
+
+            // CPU panel
+            Tb_dashboard_border_usage_cpuPanel_grid = Add(Tb_dashboard_wrappannel_all, new Grid());
+            Tb_dashboard_border_usage_cpuPanel = Add(Tb_dashboard_border_usage_cpuPanel_grid, new Border());
+            Tb_dashboard_border_usage_cpuPanel.Child = wrappanel_usage_cpuPanel = new StackPanel();
+            textBlock_usageinfo_cpu_label = Add(wrappanel_usage_cpuPanel, new TextBlock());
+            textBlock_usageinfo_cpu_info_label = Add(wrappanel_usage_cpuPanel, new TextBlock());
+            textBlock_usageinfo_cpu_info = Add(wrappanel_usage_cpuPanel, new TextBlock());
+            prog_bar_cpu_usage = Add(wrappanel_usage_cpuPanel, new ProgressBar());
+            // One SizeChanged handler is shared by the CPU, RAM, download and dev-tab progress
+            // bars. It has to work from the sender rather than a fixed field.
+            prog_bar_cpu_usage.SizeChanged += ProgressBar_SizeChanged;
+            wrappanel_usageinfo_cpu_name_value = Add(wrappanel_usage_cpuPanel, new TextBlock());
+            wrappanel_usageinfo_cpu_socket = Add(wrappanel_usage_cpuPanel, new WrapPanel());
+            wrappanel_usageinfo_cpu_socket_desc = Add(wrappanel_usageinfo_cpu_socket, new TextBlock());
+            wrappanel_usageinfo_cpu_socket_value = Add(wrappanel_usageinfo_cpu_socket, new TextBlock());
+            wrappanel_usageinfo_cpu_arch_spacer = Add(wrappanel_usageinfo_cpu_socket, new TextBlock());
+            wrappanel_usageinfo_cpu_arch_desc = Add(wrappanel_usageinfo_cpu_socket, new TextBlock());
+            wrappanel_usageinfo_cpu_arch_value = Add(wrappanel_usageinfo_cpu_socket, new TextBlock());
+            wrappanel_usageinfo_cpu_CPUCores = Add(wrappanel_usage_cpuPanel, new WrapPanel());
+            wrappanel_usageinfo_cpu_CPUCores_desc = Add(wrappanel_usageinfo_cpu_CPUCores, new TextBlock());
+            // This TextBlock sits between the core-count label and its value, so it shows between
+            // them.
+            wrappanel_usageinfo_cpu_arch_valsdfsdfue = Add(wrappanel_usageinfo_cpu_CPUCores, new TextBlock());
+            wrappanel_usageinfo_cpu_CPUCores_value = Add(wrappanel_usageinfo_cpu_CPUCores, new TextBlock());
+
+            // RAM panel
+            Tb_dashboard_border_usage_ram_usage_grid = Add(Tb_dashboard_wrappannel_all, new Grid());
+            Tb_dashboard_border_usage_ram_usage = Add(Tb_dashboard_border_usage_ram_usage_grid, new Border());
+            Tb_dashboard_border_usage_ram_usage.Child = wrappanel_usage_ram_usage = new StackPanel();
+            wrappanel_usageinfo_ram_usage_percentage_rounded_formatted_desc = Add(wrappanel_usage_ram_usage, new TextBlock());
+            wrappanel_usageinfo_ram_usage_percentage_rounded_formatted_value = Add(wrappanel_usage_ram_usage, new TextBlock());
+            prog_bar_ram_usage = Add(wrappanel_usage_ram_usage, new ProgressBar());
+            prog_bar_ram_usage.SizeChanged += ProgressBar_SizeChanged;
+            wrappanel_usageinfo_ram_formattedusageinfo_ram_avail = Add(wrappanel_usage_ram_usage, new Grid());
+            wrappanel_usageinfo_ram_formattedusageinfo_ram_avail_desc = Add(wrappanel_usageinfo_ram_formattedusageinfo_ram_avail, new TextBlock());
+            wrappanel_usageinfo_ram_formattedusageinfo_ram_avail_value = Add(wrappanel_usageinfo_ram_formattedusageinfo_ram_avail, new TextBlock());
+            wrappanel_usageinfo_ram_total_formatted = Add(wrappanel_usage_ram_usage, new Grid());
+            wrappanel_usageinfo_ram_total_formatted_desc = Add(wrappanel_usageinfo_ram_total_formatted, new TextBlock());
+            wrappanel_usageinfo_ram_total_formatted_value = Add(wrappanel_usageinfo_ram_total_formatted, new TextBlock());
+
+            // Disk panel
+            Tb_dashboard_border_usage_diskPanel_grid = Add(Tb_dashboard_wrappannel_all, new Grid());
+            Tb_dashboard_border_usage_diskPanel = Add(Tb_dashboard_border_usage_diskPanel_grid, new Border());
+            Tb_dashboard_border_usage_diskPanel.Child = wrappanel_usage_diskPanel = new WrapPanel();
+            // This panel nests inside another WrapPanel. The hint TextBlock after it shares the
+            // outer panel, so it wraps beside the drive panel, not inside it.
+            usage_diskPanel = Add(wrappanel_usage_diskPanel, new WrapPanel());
+            hinweisTextBlock = Add(wrappanel_usage_diskPanel, new TextBlock());
+        }
+
+        /// <summary>
+        /// Builds the tools tab with its shortcut cards.
+        /// </summary>
+        private void BuildToolsTab()
+        {
+            // The tools tab is index 1.
+            tabControl.Items.Add(Tab_Tools = new TabItem());
+            Tab_Tools.Content = wrappanel_shortcuts = new WrapPanel();
+
+            // Tools
+            border_shortcuts_tools_grid = Add(wrappanel_shortcuts, new Grid());
+            border_shortcuts_tools = Add(border_shortcuts_tools_grid, new Border());
+            border_shortcuts_tools.Child = wrappanel_shortcuts_tools_content = new WrapPanel();
+            wrappanel_shortcuts_tools_text = Add(wrappanel_shortcuts_tools_content, new WrapPanel());
+            textblock_shortcuts_tools_text = Add(wrappanel_shortcuts_tools_text, new TextBlock());
+            tools_shortcuts_buttons_all = Add(wrappanel_shortcuts_tools_content, new WrapPanel());
+            tools_shortcuts_buttons_row1 = Add(tools_shortcuts_buttons_all, new WrapPanel());
+            Button_start_cmd = Add(tools_shortcuts_buttons_row1, new Button());
+            Button_start_cmd.Click += Button_start_cmd_Click;
+            Button_start_ps = Add(tools_shortcuts_buttons_row1, new Button());
+            Button_start_ps.Click += Button_start_ps_Click;
+            tools_shortcuts_buttons_row3 = Add(tools_shortcuts_buttons_all, new WrapPanel());
+            Button_start_taskmgr = Add(tools_shortcuts_buttons_row3, new Button());
+            Button_start_taskmgr.Click += Button_start_taskmgr_Click;
+            Button_start_eventvwr = Add(tools_shortcuts_buttons_row3, new Button());
+            Button_start_eventvwr.Click += Button_start_eventvwr_Click;
+
+            // System tools
+            border_shortcuts_tools_system_grid = Add(wrappanel_shortcuts, new Grid());
+            border_shortcuts_tools_system = Add(border_shortcuts_tools_system_grid, new Border());
+            border_shortcuts_tools_system.Child = wrappanel_shortcuts_tools_system_content = new WrapPanel();
+            wrappanel_shortcuts_tools_system_text = Add(wrappanel_shortcuts_tools_system_content, new WrapPanel());
+            textblock_shortcuts_tools_system_text = Add(wrappanel_shortcuts_tools_system_text, new TextBlock());
+            tools_shortcuts_tools_system_buttons_all = Add(wrappanel_shortcuts_tools_system_content, new WrapPanel());
+            tools_shortcuts_system_buttons_row1 = Add(tools_shortcuts_tools_system_buttons_all, new WrapPanel());
+            Button_start_dxdiag = Add(tools_shortcuts_system_buttons_row1, new Button());
+            Button_start_dxdiag.Click += Button_start_dxdiag_Click;
+            Button_start_msconfig = Add(tools_shortcuts_system_buttons_row1, new Button());
+            Button_start_msconfig.Click += Button_start_msconfig_Click;
+            tools_shortcuts_buttons_row4 = Add(tools_shortcuts_tools_system_buttons_all, new WrapPanel());
+            Button_start_services = Add(tools_shortcuts_buttons_row4, new Button());
+            Button_start_services.Click += Button_start_services_Click;
+            Button_start_regedit = Add(tools_shortcuts_buttons_row4, new Button());
+            Button_start_regedit.Click += Button_start_regedit_Click;
+
+            // Network
+            stackpanel_shortcuts_network_grid = Add(wrappanel_shortcuts, new Grid());
+            stackpanel_shortcuts_network = Add(stackpanel_shortcuts_network_grid, new Border());
+            stackpanel_shortcuts_network.Child = wrappanel_shortcuts_network_content = new WrapPanel();
+            wrappanel_shortcuts_network_text = Add(wrappanel_shortcuts_network_content, new WrapPanel());
+            textblock_shortcuts_network_text = Add(wrappanel_shortcuts_network_text, new TextBlock());
+            stackpanel_shortcuts_network_buttons_all = Add(wrappanel_shortcuts_network_content, new WrapPanel());
+            shortcuts_network_header_infolabel_icon_row0_leftcolor = Add(stackpanel_shortcuts_network_buttons_all, new Border());
+            shortcuts_network_header_infolabel_icon_row0_leftcolor.Child = shortcuts_network_header_infolabel_icon_row0 = new TextBlock();
+            shortcuts_network_header_infolabel_text_row0 = Add(stackpanel_shortcuts_network_buttons_all, new TextBlock());
+            stackpanel_shortcuts_network_buttons_row2 = Add(stackpanel_shortcuts_network_buttons_all, new WrapPanel());
+            Button_show_ipconfig = Add(stackpanel_shortcuts_network_buttons_row2, new Button());
+            Button_show_ipconfig.Click += Button_show_ipconfig_Click;
+            Button_renew_ipconfig = Add(stackpanel_shortcuts_network_buttons_row2, new Button());
+            Button_renew_ipconfig.Click += Button_renew_ipconfig_Click;
+
+            // User actions
+            border_shortcuts_useractions_grid = Add(wrappanel_shortcuts, new Grid());
+            border_shortcuts_useractions = Add(border_shortcuts_useractions_grid, new Border());
+            border_shortcuts_useractions.Child = wrappanel_shortcuts_usersettings = new WrapPanel();
+            wrappanel_shortcuts_useractions_text = Add(wrappanel_shortcuts_usersettings, new WrapPanel());
+            textblock_shortcuts_useractions_text = Add(wrappanel_shortcuts_useractions_text, new TextBlock());
+            stackpanel_shortcuts_useractions_buttons_row1 = Add(wrappanel_shortcuts_usersettings, new WrapPanel());
+            Button_shortcuts_useractions_cleartempfiles = Add(stackpanel_shortcuts_useractions_buttons_row1, new Button());
+            Button_shortcuts_useractions_cleartempfiles.Click += Button_shortcuts_useractions_cleartempfiles_Click;
+            Button_update_cleariconcache = Add(stackpanel_shortcuts_useractions_buttons_row1, new Button());
+            Button_update_cleariconcache.Click += Button_update_cleariconcache_Click;
+            stackpanel_shortcuts_useractions_buttons_row2 = Add(wrappanel_shortcuts_usersettings, new WrapPanel());
+            Button_pc_control_logoff = Add(stackpanel_shortcuts_useractions_buttons_row2, new Button());
+            Button_pc_control_logoff.Click += Button_pc_control_logoff_Click;
+
+            // System actions
+            border_shortcuts_systemactions_grid = Add(wrappanel_shortcuts, new Grid());
+            border_shortcuts_systemactions = Add(border_shortcuts_systemactions_grid, new Border());
+            border_shortcuts_systemactions.Child = wrappanel_shortcuts_systemactions_content = new WrapPanel();
+            wrappanel_shortcuts_systemactions_text = Add(wrappanel_shortcuts_systemactions_content, new WrapPanel());
+            textblock_shortcuts_systemactions_text = Add(wrappanel_shortcuts_systemactions_text, new TextBlock());
+            stackpanel_shortcuts_systemactions_buttons_all = Add(wrappanel_shortcuts_systemactions_content, new WrapPanel());
+            wrappanel_software_feature_buttons = Add(stackpanel_shortcuts_systemactions_buttons_all, new WrapPanel());
+            Button_update_winpackages = Add(wrappanel_software_feature_buttons, new Button());
+            Button_update_winpackages.Click += Button_update_winpackages_Click;
+            Button_WinUpdateCheck = Add(wrappanel_software_feature_buttons, new Button());
+            Button_WinUpdateCheck.Click += Button_WinUpdateCheck_Click;
+            // The TextBlock is the whole button content. The transforms below rotate and scale the
+            // text, not the button frame.
+            Button_WinUpdateCheck.Content = LoadingText_Button_WinUpdateCheck = new TextBlock();
+            ScaleTransform_Button_WinUpdateCheck = new System.Windows.Media.ScaleTransform();
+            RotateTransformLadeKreis_Button_WinUpdateCheck = new System.Windows.Media.RotateTransform();
+            // TransformGroup applies its children in order: scale first, then rotate. With a
+            // uniform scale the order does not change the result.
+            var winUpdateCheckTransforms = new TransformGroup();
+            winUpdateCheckTransforms.Children.Add(ScaleTransform_Button_WinUpdateCheck);
+            winUpdateCheckTransforms.Children.Add(RotateTransformLadeKreis_Button_WinUpdateCheck);
+            // Both transforms are kept in fields so animations can target them directly instead of
+            // looking them up through RenderTransform.
+            LoadingText_Button_WinUpdateCheck.RenderTransform = winUpdateCheckTransforms;
+            stackpanel_shortcuts_systemactions_buttons_row1 = Add(stackpanel_shortcuts_systemactions_buttons_all, new WrapPanel());
+            Button_shortcuts_useractions_gpupdate = Add(stackpanel_shortcuts_systemactions_buttons_row1, new Button());
+            Button_shortcuts_useractions_gpupdate.Click += Button_shortcuts_useractions_gpupdate_Click;
+            Button_ShowExecutionPolicy = Add(stackpanel_shortcuts_systemactions_buttons_row1, new Button());
+            Button_ShowExecutionPolicy.Click += Button_ShowExecutionPolicy_Click;
+            stackpanel_shortcuts_systemactions_buttons_row3 = Add(stackpanel_shortcuts_systemactions_buttons_all, new WrapPanel());
+            Button_pc_control_shutdown = Add(stackpanel_shortcuts_systemactions_buttons_row3, new Button());
+            Button_pc_control_shutdown.Click += Button_pc_control_shutdown_Click;
+            Button_pc_control_restart = Add(stackpanel_shortcuts_systemactions_buttons_row3, new Button());
+            Button_pc_control_restart.Click += Button_pc_control_restart_Click;
+
+            // Admin actions
+            border_shortcuts_adminactions_grid = Add(wrappanel_shortcuts, new Grid());
+            border_shortcuts_adminactions = Add(border_shortcuts_adminactions_grid, new Border());
+            border_shortcuts_adminactions.Child = wrappanel_shortcuts_adminactions_content = new WrapPanel();
+            wrappanel_shortcuts_adminactions_text = Add(wrappanel_shortcuts_adminactions_content, new WrapPanel());
+            textblock_shortcuts_adminactions_text = Add(wrappanel_shortcuts_adminactions_text, new TextBlock());
+            stackpanel_shortcuts_adminactions_buttons_all = Add(wrappanel_shortcuts_adminactions_content, new WrapPanel());
+            shortcuts_adminactions_header_infolabel_icon_row0_leftcolor = Add(stackpanel_shortcuts_adminactions_buttons_all, new Border());
+            shortcuts_adminactions_header_infolabel_icon_row0_leftcolor.Child = shortcuts_adminactions_header_infolabel_icon_row0 = new TextBlock();
+            shortcuts_adminactions_header_infolabel_text_row0 = Add(stackpanel_shortcuts_adminactions_buttons_all, new TextBlock());
+            stackpanel_shortcuts_adminactions_buttons_row2 = Add(stackpanel_shortcuts_adminactions_buttons_all, new WrapPanel());
+            Button_shortcuts_useractions_create_new_user = Add(stackpanel_shortcuts_adminactions_buttons_row2, new Button());
+            Button_shortcuts_useractions_create_new_user.Click += Button_shortcuts_useractions_create_new_user_Click;
+            Button_shortcuts_sfc_scannow = Add(stackpanel_shortcuts_adminactions_buttons_row2, new Button());
+            Button_shortcuts_sfc_scannow.Click += Button_shortcuts_sfc_scannow_Click;
+
+            // Links to PC settings
+            border_shortcuts_pcsettings_grid = Add(wrappanel_shortcuts, new Grid());
+            border_shortcuts_pcsettings = Add(border_shortcuts_pcsettings_grid, new Border());
+            border_shortcuts_pcsettings.Child = stackpanel_shortcuts_pcsettings = new WrapPanel();
+            textblock_linkstosettings = Add(stackpanel_shortcuts_pcsettings, new TextBlock());
+            stackpanel_shortcuts_pcsettings_buttons = Add(stackpanel_shortcuts_pcsettings, new WrapPanel());
+            Button_linktosysteminfo = Add(stackpanel_shortcuts_pcsettings_buttons, new Button());
+            Button_linktosysteminfo.Click += Button_linktosysteminfo_Click;
+            Button_LinkToKnownWifiSettings = Add(stackpanel_shortcuts_pcsettings_buttons, new Button());
+            Button_LinkToKnownWifiSettings.Click += Button_LinkToKnownWifiSettings_Click;
+            Button_LinkToChangeDesktopWallpaperSettings = Add(stackpanel_shortcuts_pcsettings_buttons, new Button());
+            Button_LinkToChangeDesktopWallpaperSettings.Click += Button_LinkToChangeDesktopWallpaperSettings_Click;
+            Button_LinkToChangeNightLightInSettings = Add(stackpanel_shortcuts_pcsettings_buttons, new Button());
+            Button_LinkToChangeNightLightInSettings.Click += Button_LinkToChangeNightLightInSettings_Click;
+        }
+
+        /// <summary>
+        /// Builds the PC info tab with runtime, hardware and ID cards.
+        /// </summary>
+        private void BuildPcInfoTab()
+        {
+            // The PC info tab is index 2.
+            tabControl.Items.Add(Tab_PC_Info = new TabItem());
+            // The PC info tab keeps its top panel and the three inner StackPanels as locals. Only
+            // the cards and the text elements are reachable by name.
+            var pcInfoPanel = new WrapPanel();
+            Tab_PC_Info.Content = pcInfoPanel;
+
+            // Runtime info
+            border_pcinfo_runtimeInfo_grid = Add(pcInfoPanel, new Grid());
+            border_pcinfo_runtimeInfo = Add(border_pcinfo_runtimeInfo_grid, new Border());
+            var runtimeInfoPanel = new StackPanel();
+            border_pcinfo_runtimeInfo.Child = runtimeInfoPanel;
+            txt_pc_info_OS = Add(runtimeInfoPanel, new TextBox());
+            txt_osNameLabel = Add(runtimeInfoPanel, new TextBox());
+            txt_osNameLabelContent = Add(runtimeInfoPanel, new TextBox());
+            txt_osVersionLabel = Add(runtimeInfoPanel, new TextBox());
+            // Unlike its neighbours, this value is a TextBlock, not a TextBox. Code that treats
+            // the runtime rows uniformly as TextBox will not match it.
+            txt_osVersionLabelContent_os_build_check = Add(runtimeInfoPanel, new TextBlock());
+            txt_Var_dotnetVersioninfo = Add(runtimeInfoPanel, new TextBox());
+            txt_Var_dotnetVersioninfoContent = Add(runtimeInfoPanel, new TextBox());
+            txt_ipadressinfo = Add(runtimeInfoPanel, new TextBox());
+            txt_ipadressinfoContent = Add(runtimeInfoPanel, new TextBox());
+            txt_hostnameLabel = Add(runtimeInfoPanel, new TextBox());
+            txt_hostnameLabelContent = Add(runtimeInfoPanel, new TextBox());
+            txt_usernameLabel = Add(runtimeInfoPanel, new TextBox());
+            txt_usernameLabelContent = Add(runtimeInfoPanel, new TextBox());
+            txt_pcinfo_darkmodeinfo = Add(runtimeInfoPanel, new TextBox());
+            txt_pcinfo_darkmodeinfoContent = Add(runtimeInfoPanel, new TextBox());
+            txt_pcinfo_logginginfo = Add(runtimeInfoPanel, new TextBox());
+            txt_pcinfo_logginginfoContent = Add(runtimeInfoPanel, new TextBox());
+            // This label is also a TextBlock, while its value next to it is a TextBox.
+            txt_osstarttime = Add(runtimeInfoPanel, new TextBlock());
+            txt_osstarttimeContent = Add(runtimeInfoPanel, new TextBox());
+            txt_appstarttime = Add(runtimeInfoPanel, new TextBox());
+            txt_appstarttimeContent = Add(runtimeInfoPanel, new TextBox());
+            txt_SystemDirectory = Add(runtimeInfoPanel, new TextBox());
+            txt_SystemDirectoryContent = Add(runtimeInfoPanel, new TextBox());
+            txt_CurrentVerzeichnis = Add(runtimeInfoPanel, new TextBox());
+            txt_CurrentVerzeichnisContent = Add(runtimeInfoPanel, new TextBox());
+
+            // Hardware info
+            border_pcinfo_hwInfo_grid = Add(pcInfoPanel, new Grid());
+            border_pcinfo_hwInfo = Add(border_pcinfo_hwInfo_grid, new Border());
+            var hardwareInfoPanel = new StackPanel();
+            border_pcinfo_hwInfo.Child = hardwareInfoPanel;
+            txt_pc_info_hardware = Add(hardwareInfoPanel, new TextBox());
+            txt_pc_info_hardware_cpu_name = Add(hardwareInfoPanel, new TextBox());
+            txt_pc_info_hardware_cpu_nameContent = Add(hardwareInfoPanel, new TextBox());
+            txt_pc_info_hardware_cpu_architecture = Add(hardwareInfoPanel, new TextBox());
+            txt_pc_info_hardware_cpu_architectureContent = Add(hardwareInfoPanel, new TextBox());
+            txt_pc_info_hardware_cpu_socket = Add(hardwareInfoPanel, new TextBox());
+            txt_pc_info_hardware_cpu_socketContent = Add(hardwareInfoPanel, new TextBox());
+            txt_cpuCoreLabel = Add(hardwareInfoPanel, new TextBox());
+            txt_cpuCoreLabelContent = Add(hardwareInfoPanel, new TextBox());
+            txt_pc_info_hardware_ram = Add(hardwareInfoPanel, new TextBox());
+            txt_pc_info_hardware_ramContent = Add(hardwareInfoPanel, new TextBox());
+            txt_pc_info_hardware_baseboard_name = Add(hardwareInfoPanel, new TextBox());
+            txt_pc_info_hardware_baseboard_nameContent = Add(hardwareInfoPanel, new TextBox());
+            txt_pc_info_hardware_baseboard_bios = Add(hardwareInfoPanel, new TextBox());
+            txt_pc_info_hardware_baseboard_biosContent = Add(hardwareInfoPanel, new TextBox());
+            txt_pc_info_hardware_gpu_name = Add(hardwareInfoPanel, new TextBox());
+            txt_pc_info_hardware_gpu_nameContent = Add(hardwareInfoPanel, new TextBox());
+            txtDisplayRes = Add(hardwareInfoPanel, new TextBox());
+            txtDisplayResContent = Add(hardwareInfoPanel, new TextBox());
+
+            // Hardware IDs
+            tb_pcinfo_border_ids_grid = Add(pcInfoPanel, new Grid());
+            tb_pcinfo_border_ids = Add(tb_pcinfo_border_ids_grid, new Border());
+            var hardwareIdsPanel = new StackPanel();
+            tb_pcinfo_border_ids.Child = hardwareIdsPanel;
+            txt_pc_info_hardwareIDs_info = Add(hardwareIdsPanel, new TextBox());
+            txt_hardwareId = Add(hardwareIdsPanel, new TextBox());
+            txt_hardwareIdContent = Add(hardwareIdsPanel, new TextBox());
+            txtProcessorId = Add(hardwareIdsPanel, new TextBox());
+            txtProcessorIdContent = Add(hardwareIdsPanel, new TextBox());
+            txtHardDriveId = Add(hardwareIdsPanel, new TextBox());
+            txtHardDriveIdContent = Add(hardwareIdsPanel, new TextBox());
+            txtMotherboardId = Add(hardwareIdsPanel, new TextBox());
+            txtMotherboardIdContent = Add(hardwareIdsPanel, new TextBox());
+        }
+
+        /// <summary>
+        /// Builds the monitoring tab.
+        /// </summary>
+        private void BuildMonitoringTab()
+        {
+            // The monitoring tab is index 3.
+            tabControl.Items.Add(Tab_Monitoring = new TabItem());
+            Tab_Monitoring.Content = wrappannel_monitoring_allcontent = new WrapPanel();
+            wrappannel_monitoring_allcontent_border_grid = Add(wrappannel_monitoring_allcontent, new Grid());
+            wrappannel_monitoring_allcontent_border = Add(wrappannel_monitoring_allcontent_border_grid, new Border());
+            var monitoringPanel = new StackPanel();
+            wrappannel_monitoring_allcontent_border.Child = monitoringPanel;
+            label_monitoring = Add(monitoringPanel, new Label());
+            servermonitoring_textblock_supported_os_border = Add(monitoringPanel, new Border());
+            // The horizontal StackPanel keeps the coloured marker and the OS text on one line.
+            var supportedOsPanel = new StackPanel { Orientation = Orientation.Horizontal };
+            servermonitoring_textblock_supported_os_border.Child = supportedOsPanel;
+            servermonitoring_textblock_supported_os_leftcolor = Add(supportedOsPanel, new Border());
+            servermonitoring_textblock_supported_os_leftcolor.Child = servermonitoring_textblock_supported_os_icon = new TextBlock();
+            servermonitoring_textblock_supported_os = Add(supportedOsPanel, new TextBlock());
+            tb_monitoring_label_startmonitoring = Add(monitoringPanel, new TextBlock());
+            Button_start_monitoring = Add(monitoringPanel, new Button());
+            Button_start_monitoring.Click += Button_start_monitoring_Click;
+            tb_monitoring_label_openlogs = Add(monitoringPanel, new TextBlock());
+            ComboBox_logs = Add(monitoringPanel, new ComboBox());
+            // The wheel is blocked here so scrolling over the log list does not change the
+            // selected log.
+            ComboBox_logs.PreviewMouseWheel += ComboBox_PreviewMouseWheel_stopScrolling;
+            stackpanel_monitoring_openlogspanel_buttons = Add(monitoringPanel, new WrapPanel());
+            ComboBox_logs_run = Add(stackpanel_monitoring_openlogspanel_buttons, new Button());
+            // This button has no SelectionChanged partner on ComboBox_logs. The chosen log is
+            // acted on only when the button is clicked.
+            ComboBox_logs_run.Click += ComboBox_logs_run_Click;
+        }
+
+        /// <summary>
+        /// Builds the two-pane file manager tab.
+        /// </summary>
+        private void BuildFileManagerTab()
+        {
+            // The file manager tab is index 4.
+            tabControl.Items.Add(Tab_AdmiFile = new TabItem());
+            // KeyDown on the TabItem bubbles up from its children. It sees only keys that the path
+            // boxes and grids did not already mark handled.
+            Tab_AdmiFile.KeyDown += AdmiFile_KeyDown;
+            Tab_AdmiFile.Content = Tb_dashboard_wrappannel_FileManger_grid = new Grid();
+            Tb_dashboard_wrappannel_FileManger = Add(Tb_dashboard_wrappannel_FileManger_grid, new Border());
+            // The border's size is watched so the two-pane layout can be adjusted on resize.
+            Tb_dashboard_wrappannel_FileManger.SizeChanged += Tb_dashboard_wrappannel_FileManger_SizeChanged;
+            Tb_dashboard_wrappannel_FileManger.Child = Tb_AdmiFile_header_grid = new Grid();
+            Tb_dashboard_wrappannel_FileManger_module_icon = Add(Tb_AdmiFile_header_grid, new WrapPanel());
+            Tb_dashboard_wrappannel_FileManger_warning_text = Add(Tb_AdmiFile_header_grid, new TextBlock());
+            Tb_dashboard_wrappannel_FileManger_warning_text_keybinding = Add(Tb_AdmiFile_header_grid, new TextBlock());
+
+            // Left side
+            LeftDriveBox_label = Add(Tb_AdmiFile_header_grid, new TextBlock());
+            LeftPathBox_label = Add(Tb_AdmiFile_header_grid, new TextBlock());
+            LeftDriveComboBox = Add(Tb_AdmiFile_header_grid, new ComboBox());
+            LeftDriveComboBox.PreviewMouseWheel += ComboBox_PreviewMouseWheel_stopScrolling;
+            LeftDriveComboBox.SelectionChanged += LeftDriveComboBox_SelectionChanged;
+            LeftPathBox = Add(Tb_AdmiFile_header_grid, new TextBox());
+            // Both path boxes share one KeyDown handler, so the handler must tell the left and
+            // right sides apart by sender.
+            LeftPathBox.KeyDown += PathBox_KeyDown;
+            AdmiFile_button_leftpath_up = Add(Tb_AdmiFile_header_grid, new Button());
+            AdmiFile_button_leftpath_up.Click += AdmiFile_button_leftpath_up_Click;
+            LeftFileDataGrid = Add(Tb_AdmiFile_header_grid, new DataGrid());
+            // Each grid has its own GotFocus handler. This is how the active side is recorded for
+            // the shared Copy, Move, Delete and Rename buttons.
+            LeftFileDataGrid.GotFocus += LeftFileDataGrid_GotFocus;
+            // The preview, tunnelling events run before the DataGrid's own handling, so this
+            // double-click and key logic sees input the grid would otherwise consume.
+            LeftFileDataGrid.PreviewMouseDoubleClick += FileDataGrid_PreviewMouseDoubleClick;
+            LeftFileDataGrid.PreviewKeyDown += FileDataGrid_PreviewKeyDown;
+
+            // Action buttons
+            CopyButton = Add(Tb_AdmiFile_header_grid, new Button());
+            // The four action buttons sit between the panes and serve both of them. Which side is
+            // the source depends on the focus tracked by the GotFocus handlers.
+            CopyButton.Click += CopyButton_Click;
+            MoveButton = Add(Tb_AdmiFile_header_grid, new Button());
+            MoveButton.Click += MoveButton_Click;
+            FileDeleteButton = Add(Tb_AdmiFile_header_grid, new Button());
+            FileDeleteButton.Click += DeleteButton_Click;
+            FileRenameButton = Add(Tb_AdmiFile_header_grid, new Button());
+            FileRenameButton.Click += RenameButton_Click;
+
+            // Right side
+            RightDriveBox_label = Add(Tb_AdmiFile_header_grid, new TextBlock());
+            RightPathBox_label = Add(Tb_AdmiFile_header_grid, new TextBlock());
+            RightDriveComboBox = Add(Tb_AdmiFile_header_grid, new ComboBox());
+            RightDriveComboBox.PreviewMouseWheel += ComboBox_PreviewMouseWheel_stopScrolling;
+            RightDriveComboBox.SelectionChanged += RightDriveComboBox_SelectionChanged;
+            RightPathBox = Add(Tb_AdmiFile_header_grid, new TextBox());
+            // This shares the handler with LeftPathBox. See the note on the left side.
+            RightPathBox.KeyDown += PathBox_KeyDown;
+            AdmiFile_button_rightpath_up = Add(Tb_AdmiFile_header_grid, new Button());
+            AdmiFile_button_rightpath_up.Click += AdmiFile_button_rightpath_up_Click;
+            RightFileDataGrid = Add(Tb_AdmiFile_header_grid, new DataGrid());
+            RightFileDataGrid.GotFocus += RightFileDataGrid_GotFocus;
+            RightFileDataGrid.PreviewMouseDoubleClick += FileDataGrid_PreviewMouseDoubleClick;
+            RightFileDataGrid.PreviewKeyDown += FileDataGrid_PreviewKeyDown;
+        }
+
+        /// <summary>
+        /// Builds the software deployment tab.
+        /// </summary>
+        private void BuildAppDeployTab()
+        {
+            // The deployment tab is index 5.
+            tabControl.Items.Add(Tab_AppDeploy = new TabItem());
+            var appDeployPanel = new WrapPanel();
+            Tab_AppDeploy.Content = appDeployPanel;
+
+            KRB_AppDeploy_Main_Border_grid = Add(appDeployPanel, new Grid());
+            KRB_AppDeploy_Main_Border = Add(KRB_AppDeploy_Main_Border_grid, new Border());
+            var mainPanel = new StackPanel();
+            KRB_AppDeploy_Main_Border.Child = mainPanel;
+            label_software = Add(mainPanel, new Label());
+            AppDeploy_header_infolabel_icon_row0_leftcolor = Add(mainPanel, new Border());
+            AppDeploy_header_infolabel_icon_row0_leftcolor.Child = AppDeploy_header_infolabel_icon = new TextBlock();
+            AppDeploy_header_infolabel_systemarch_text = Add(mainPanel, new TextBlock());
+            AppDeploy_header_infolabel_packagelanguage_text = Add(mainPanel, new TextBlock());
+            ComboBox_installapps = Add(mainPanel, new ComboBox());
+            ComboBox_installapps.PreviewMouseWheel += ComboBox_PreviewMouseWheel_stopScrolling;
+            Button_ComboBox_installapps_run = Add(mainPanel, new Button());
+            Button_ComboBox_installapps_run.Click += Button_ComboBox_installapps_run_Click;
+            // The horizontal panel puts the icon and the label side by side inside the button.
+            var runButtonContent = new StackPanel { Orientation = Orientation.Horizontal };
+            Button_ComboBox_installapps_run.Content = runButtonContent;
+            Button_ComboBox_installapps_run_icon = Add(runButtonContent, new TextBlock());
+            ScaleTransformAppDeploy = new System.Windows.Media.ScaleTransform();
+            RotateTransformLadeKreisAppDeploy = new System.Windows.Media.RotateTransform();
+            // As with the update-check button, scale is applied before rotate. The transforms act
+            // only on the icon, so the label text stays still while the icon spins.
+            var appDeployTransforms = new TransformGroup();
+            appDeployTransforms.Children.Add(ScaleTransformAppDeploy);
+            appDeployTransforms.Children.Add(RotateTransformLadeKreisAppDeploy);
+            Button_ComboBox_installapps_run_icon.RenderTransform = appDeployTransforms;
+            Button_ComboBox_installapps_run_text = Add(runButtonContent, new TextBlock());
+            textblock_appdeploy_downloadstatus = Add(mainPanel, new TextBlock());
+            KRB_AppDeploy_downloadstatus_progressBar = Add(mainPanel, new ProgressBar());
+            // This progress bar uses the same shared SizeChanged handler as the dashboard bars.
+            KRB_AppDeploy_downloadstatus_progressBar.SizeChanged += ProgressBar_SizeChanged;
+
+            // Install status
+            KRB_AppDeploy_InstallStatus_Border_grid = Add(appDeployPanel, new Grid());
+            KRB_AppDeploy_InstallStatus_Border = Add(KRB_AppDeploy_InstallStatus_Border_grid, new Border());
+            var installStatusPanel = new StackPanel();
+            KRB_AppDeploy_InstallStatus_Border.Child = installStatusPanel;
+            textblock_appdeploy_installstatus = Add(installStatusPanel, new TextBlock());
+            logTextBox = Add(installStatusPanel, new TextBox());
+        }
+
+        /// <summary>
+        /// Builds the directory control tab.
+        /// </summary>
+        private void BuildAdControlTab()
+        {
+            // The directory control tab is index 6.
+            tabControl.Items.Add(Tab_AD_Control = new TabItem());
+            Tab_AD_Control.Content = stackpanel_adcontrol_allcontent = new WrapPanel();
+            stackpanel_adcontrol_new_grid = Add(stackpanel_adcontrol_allcontent, new Grid());
+            stackpanel_adcontrol_new = Add(stackpanel_adcontrol_new_grid, new Border());
+            var adControlPanel = new StackPanel();
+            stackpanel_adcontrol_new.Child = adControlPanel;
+            label_adcontrol = Add(adControlPanel, new Label());
+            stackpanel_adcontrol_new_textblock_supported_os_border = Add(adControlPanel, new Border());
+            var supportedOsPanel = new StackPanel { Orientation = Orientation.Horizontal };
+            stackpanel_adcontrol_new_textblock_supported_os_border.Child = supportedOsPanel;
+            stackpanel_adcontrol_new_textblock_supported_os_leftcolor = Add(supportedOsPanel, new Border());
+            stackpanel_adcontrol_new_textblock_supported_os_leftcolor.Child = stackpanel_adcontrol_new_textblock_supported_os_icon = new TextBlock();
+            stackpanel_adcontrol_new_textblock_supported_os = Add(supportedOsPanel, new TextBlock());
+
+            // User functions
+            tb_adcontrol_label_userfunctions = Add(adControlPanel, new TextBlock());
+            stackpanel_adcontrol_new_buttons_userfunctions = Add(adControlPanel, new WrapPanel());
+            Button_createaduser = Add(stackpanel_adcontrol_new_buttons_userfunctions, new Button());
+            Button_createaduser.Click += Button_createaduser_Click;
+            Button_adcontrol_user_delete = Add(stackpanel_adcontrol_new_buttons_userfunctions, new Button());
+            Button_adcontrol_user_delete.Click += Button_adcontrol_user_delete_Click;
+            Button_adcontrol_user_unlock = Add(stackpanel_adcontrol_new_buttons_userfunctions, new Button());
+            Button_adcontrol_user_unlock.Click += Button_adcontrol_user_unlock_Click;
+            Button_adcontrol_user_pwdreset = Add(stackpanel_adcontrol_new_buttons_userfunctions, new Button());
+            Button_adcontrol_user_pwdreset.Click += Button_adcontrol_user_pwdreset_Click;
+
+            // System functions
+            tb_adcontrol_label_systemfunctions = Add(adControlPanel, new TextBlock());
+            stackpanel_adcontrol_new_buttons_systemfunctions = Add(adControlPanel, new WrapPanel());
+            Button_adcontrol_pxe_activation = Add(stackpanel_adcontrol_new_buttons_systemfunctions, new Button());
+            Button_adcontrol_pxe_activation.Click += Button_adcontrol_pxe_activation_Click;
+            Button_adcontrol_remoteshutdown = Add(stackpanel_adcontrol_new_buttons_systemfunctions, new Button());
+            Button_adcontrol_remoteshutdown.Click += Button_adcontrol_remoteshutdown_Click;
+        }
+
+        /// <summary>
+        /// Builds the automations tab.
+        /// </summary>
+        private void BuildAutomationsTab()
+        {
+            // The automations tab is index 7.
+            tabControl.Items.Add(Tab_Automations = new TabItem());
+            Tab_Automations.Content = stackpanel_automations_allcontent = new WrapPanel();
+            stackpanel_automations_allcontent_border_grid = Add(stackpanel_automations_allcontent, new Grid());
+            stackpanel_automations_allcontent_border = Add(stackpanel_automations_allcontent_border_grid, new Border());
+            var automationsPanel = new StackPanel();
+            stackpanel_automations_allcontent_border.Child = automationsPanel;
+            label_automations = Add(automationsPanel, new Label());
+            Tb_automations_content_header_infotext = Add(automationsPanel, new TextBlock());
+            Tb_automations_content_label = Add(automationsPanel, new TextBlock());
+
+            // Write log files
+            Tb_settings_content_Dashboard_localsystemstate_writelogfiles_icon = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_Dashboard_localsystemstate_writelogfiles_label = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_Dashboard_localsystemstate_writelogfiles_desc = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_Dashboard_localsystemstate_writelogfiles_checkbox = Add(automationsPanel, new CheckBox());
+            // These handlers also fire when IsChecked is set from code, for example when settings
+            // are loaded.
+            Tb_settings_content_Dashboard_localsystemstate_writelogfiles_checkbox.Checked += Tb_settings_content_Dashboard_localsystemstate_writelogfiles_checkbox_Checked;
+            Tb_settings_content_Dashboard_localsystemstate_writelogfiles_checkbox.Unchecked += Tb_settings_content_Dashboard_localsystemstate_writelogfiles_checkbox_Unchecked;
+
+            // Automatic app update check
+            Tb_settings_content_autoappupdate_icon = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_autoappupdate_label = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_autoappupdate_desc = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_autoappupdate_checkbox = Add(automationsPanel, new CheckBox());
+            Tb_settings_content_autoappupdate_checkbox.Checked += Tb_settings_content_autoappupdate_checkbox_Checked;
+            Tb_settings_content_autoappupdate_checkbox.Unchecked += Tb_settings_content_autoappupdate_checkbox_Unchecked;
+
+            // Automatic dark mode
+            Tb_settings_content_AutoSwitchDarkMode_icon = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_AutoSwitchDarkMode_label = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_AutoSwitchDarkMode_desc = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_AutoSwitchDarkMode_inputStartTime = Add(automationsPanel, new TextBox());
+            Tb_settings_content_AutoSwitchDarkMode_spacer = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_AutoSwitchDarkMode_inputEndTime = Add(automationsPanel, new TextBox());
+            Tb_settings_content_AutoSwitchDarkMode_input_savebutton = Add(automationsPanel, new Button());
+            // The time boxes have no change handlers. Their values are read only when the save
+            // button is clicked.
+            Tb_settings_content_AutoSwitchDarkMode_input_savebutton.Click += Tb_settings_content_AutoSwitchDarkMode_input_savebutton_Click;
+            Tb_settings_content_AutoSwitchDarkMode_checkbox = Add(automationsPanel, new CheckBox());
+            // Checking the box and saving the times are separate actions. Enabling runs with
+            // whatever times were last saved.
+            Tb_settings_content_AutoSwitchDarkMode_checkbox.Checked += Tb_settings_content_AutoSwitchDarkMode_checkbox_Checked;
+            Tb_settings_content_AutoSwitchDarkMode_checkbox.Unchecked += Tb_settings_content_AutoSwitchDarkMode_checkbox_Unchecked;
+
+            // Automatic display brightness
+            Tb_settings_content_AutoSetDisplayBrightness_icon = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_AutoSetDisplayBrightness_label = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_AutoSetDisplayBrightness_desc = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_AutoSetDisplayBrightness_inputStartTime = Add(automationsPanel, new TextBox());
+            Tb_settings_content_AutoSetDisplayBrightness_spacer = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_AutoSetDisplayBrightness_inputEndTime = Add(automationsPanel, new TextBox());
+            Tb_settings_content_AutoSetDisplayBrightness_spacer2 = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_AutoSetDisplayBrightness_inputDisplayNormalBrightnessLevel = Add(automationsPanel, new TextBox());
+            Tb_settings_content_AutoSetDisplayBrightness_percent1 = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_AutoSetDisplayBrightness_spacer4 = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_AutoSetDisplayBrightness_spacer3 = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_AutoSetDisplayBrightness_inputDisplayDimmingLevel = Add(automationsPanel, new TextBox());
+            Tb_settings_content_AutoSetDisplayBrightness_percent2 = Add(automationsPanel, new TextBlock());
+            Tb_settings_content_AutoSetDisplayBrightness_input_savebutton = Add(automationsPanel, new Button());
+            // As with dark mode, the start time, end time and both brightness levels are read only
+            // on save.
+            Tb_settings_content_AutoSetDisplayBrightness_input_savebutton.Click += Tb_settings_content_AutoSetDisplayBrightness_input_savebutton_Click;
+            Tb_settings_content_AutoSetDisplayBrightness_checkbox = Add(automationsPanel, new CheckBox());
+            Tb_settings_content_AutoSetDisplayBrightness_checkbox.Checked += Tb_settings_content_AutoSetDisplayBrightness_checkbox_Checked;
+            Tb_settings_content_AutoSetDisplayBrightness_checkbox.Unchecked += Tb_settings_content_AutoSetDisplayBrightness_checkbox_Unchecked;
+        }
+
+        /// <summary>
+        /// Builds the beta features tab.
+        /// </summary>
+        private void BuildBetaFeaturesTab()
+        {
+            // The beta features tab is index 8.
+            tabControl.Items.Add(Tab_Beta_features = new TabItem());
+            Tab_Beta_features.Content = stackpanel_betafeatures_allcontent = new WrapPanel();
+            stackpanel_betafeatures_allcontent_grid = Add(stackpanel_betafeatures_allcontent, new Grid());
+            stackpanel_betafeatures_allcontent_border = Add(stackpanel_betafeatures_allcontent_grid, new Border());
+            stackpanel_betafeatures_allcontent_border.Child = wrappanel_betafeatures = new WrapPanel();
+            label_betafeatures = Add(wrappanel_betafeatures, new Label());
+            wrappanel_betafeatures_desc_text = Add(wrappanel_betafeatures, new TextBlock());
+            Betafeatures_header_infolabel_icon_row0_leftcolor = Add(wrappanel_betafeatures, new Border());
+            Betafeatures_header_infolabel_icon_row0_leftcolor.Child = Betafeatures_header_infolabel_icon_row0 = new TextBlock();
+            Betafeatures_header_infolabel_icon_row0_text_headline = Add(wrappanel_betafeatures, new TextBlock());
+            Betafeatures_header_infolabel_icon_row0_text_subtext = Add(wrappanel_betafeatures, new TextBlock());
+            tb_betafeatures_new_features_label = Add(wrappanel_betafeatures, new TextBlock());
+            Button_pc_control_restart_into_uefi = Add(wrappanel_betafeatures, new Button());
+            Button_pc_control_restart_into_uefi.Click += Button_pc_control_restart_into_uefi_Click;
+            tb_betafeatures_activated_features_label = Add(wrappanel_betafeatures, new TextBlock());
+            tb_betafeatures_activated_features_content = Add(wrappanel_betafeatures, new TextBlock());
+        }
+
+        /// <summary>
+        /// Builds the developer tab.
+        /// </summary>
+        private void BuildDevTab()
+        {
+            // The developer tab is index 9.
+            tabControl.Items.Add(Tab_Dev_page = new TabItem());
+            Tab_Dev_page.Content = stackpanel_devtab_allcontent = new WrapPanel();
+            stackpanel_devtab_allcontent_grid = Add(stackpanel_devtab_allcontent, new Grid());
+            stackpanel_devtab_allcontent_border = Add(stackpanel_devtab_allcontent_grid, new Border());
+            var devPanel = new StackPanel();
+            stackpanel_devtab_allcontent_border.Child = devPanel;
+            label_devpage = Add(devPanel, new Label());
+            DevTab_header_infolabel_icon_row0_leftcolor = Add(devPanel, new Border());
+            DevTab_header_infolabel_icon_row0_leftcolor.Child = DevTab_header_infolabel_icon_row0 = new TextBlock();
+            DevTab_header_infolabel_icon_row0_text_headline = Add(devPanel, new TextBlock());
+
+            // Exception buttons
+            tb_devpage_label_ExceptionButtons = Add(devPanel, new TextBlock());
+            Button_devpage_CauseGeneralException = Add(devPanel, new Button());
+            Button_devpage_CauseGeneralException.Click += Button_devpage_CauseGeneralException_Click;
+            Button_devpage_CauseNullReferenceException = Add(devPanel, new Button());
+            Button_devpage_CauseNullReferenceException.Click += Button_devpage_CauseNullReferenceException_Click;
+            Button_devpage_CauseDivideByZeroException = Add(devPanel, new Button());
+            Button_devpage_CauseDivideByZeroException.Click += Button_devpage_CauseDivideByZeroException_Click;
+            Button_devpage_CauseArgumentException = Add(devPanel, new Button());
+            Button_devpage_CauseArgumentException.Click += Button_devpage_CauseArgumentException_Click;
+            Button_devpage_CauseFileNotFoundException = Add(devPanel, new Button());
+            Button_devpage_CauseFileNotFoundException.Click += Button_devpage_CauseFileNotFoundException_Click;
+            Button_devpage_CauseIndexOutOfRangeException = Add(devPanel, new Button());
+            Button_devpage_CauseIndexOutOfRangeException.Click += Button_devpage_CauseIndexOutOfRangeException_Click;
+            Button_devpage_CauseKeyNotFoundException = Add(devPanel, new Button());
+            Button_devpage_CauseKeyNotFoundException.Click += Button_devpage_CauseKeyNotFoundException_Click;
+            Button_devpage_CauseFormatException = Add(devPanel, new Button());
+            Button_devpage_CauseFormatException.Click += Button_devpage_CauseFormatException_Click;
+
+            // Message boxes and progress windows
+            tb_betafeatures_newshortcuts_label = Add(devPanel, new TextBlock());
+            Button_ShowCustomMessageBox = Add(devPanel, new Button());
+            Button_ShowCustomMessageBox.Click += Button_ShowCustomMessageBox_Click;
+            Button_ShowDefaultMessageBox = Add(devPanel, new Button());
+            Button_ShowDefaultMessageBox.Click += Button_ShowDefaultMessageBox_Click;
+            Button_ShowExampleProgressWindows = Add(devPanel, new Button());
+            Button_ShowExampleProgressWindows.Click += Button_ShowExampleProgressWindows_Click;
+            // StartButton and the unnamed button after it drive the shared LoadingText transforms
+            // and the LoadingProgressBar.
+            StartButton = Add(devPanel, new Button());
+            StartButton.Click += StartButton_Click;
+            StartButton.Content = LoadingText = new TextBlock();
+            ScaleTransform = new System.Windows.Media.ScaleTransform();
+            RotateTransformLadeKreis = new System.Windows.Media.RotateTransform();
+            var loadingTransforms = new TransformGroup();
+            loadingTransforms.Children.Add(ScaleTransform);
+            loadingTransforms.Children.Add(RotateTransformLadeKreis);
+            // Scale is applied before rotate, the same as the other spinner icons.
+            LoadingText.RenderTransform = loadingTransforms;
+            // This button is a local. It is reachable only through its StartLoading_Click handler.
+            var startLoadingButton = Add(devPanel, new Button());
+            startLoadingButton.Click += StartLoading_Click;
+            LoadingProgressBar = Add(devPanel, new ProgressBar());
+            LoadingProgressBar.SizeChanged += ProgressBar_SizeChanged;
+
+            // Test notifications
+            tb_betafeatures_testnotifications_label = Add(devPanel, new TextBlock());
+            Button_sendTestNotification = Add(devPanel, new Button());
+            Button_sendTestNotification.Click += Button_sendTestNotification_Click;
+            Button_border_bottom_send500TestNotification = Add(devPanel, new Button());
+            Button_border_bottom_send500TestNotification.Click += Button_border_bottom_send500TestNotification_Click;
+
+            // License actions
+            tb_devpage_label_license_actions = Add(devPanel, new TextBlock());
+            Button_devpage_EncryptLicenseFile = Add(devPanel, new Button());
+            Button_devpage_EncryptLicenseFile.Click += Button_devpage_EncryptLicenseFile_Click;
+        }
+
+        /// <summary>
+        /// Builds the settings tab.
+        /// </summary>
+        private void BuildSettingsTab()
+        {
+            // The settings tab is index 10.
+            tabControl.Items.Add(Tab_Settings = new TabItem());
+            Tab_Settings.Content = stackpanel_settings_allcontent = new WrapPanel();
+            stackpanel_settings_allcontent_grid = Add(stackpanel_settings_allcontent, new Grid());
+            stackpanel_settings_allcontent_border = Add(stackpanel_settings_allcontent_grid, new Border());
+            var settingsPanel = new StackPanel();
+            stackpanel_settings_allcontent_border.Child = settingsPanel;
+            label_settings = Add(settingsPanel, new Label());
+            Tb_settings_content_header_infotext = Add(settingsPanel, new TextBlock());
+            textblock_settings_settingsfilepathtext_info_tooltip = Add(settingsPanel, new TextBlock());
+
+            // App language
+            Tb_settings_content_applanguage_icon = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_applanguage_label = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_applanguage_desc = Add(settingsPanel, new TextBlock());
+            RestartBorder = Add(settingsPanel, new Border());
+            var restartText = new TextBlock();
+            // The restart prompt is a clickable TextBlock, not a button, so it reacts to the
+            // mouse-up only. It has no keyboard activation.
+            restartText.MouseLeftButtonUp += RestartText_MouseLeftButtonUp;
+            RestartBorder.Child = restartText;
+            LanguageSelector = Add(settingsPanel, new ComboBox());
+            LanguageSelector.PreviewMouseWheel += ComboBox_PreviewMouseWheel_stopScrolling;
+            // This fires on any selection change, including one made from code while the current
+            // language is loaded.
+            LanguageSelector.SelectionChanged += LanguageSelector_SelectionChanged;
+
+            // Beta features
+            Tb_settings_content_betafeatures_icon = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_betafeatures_label = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_betafeatures_desc = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_betafeatures_checkbox = Add(settingsPanel, new CheckBox());
+            Tb_settings_content_betafeatures_checkbox.Checked += Tb_settings_content_betafeatures_checkbox_Checked;
+            Tb_settings_content_betafeatures_checkbox.Unchecked += Tb_settings_content_betafeatures_checkbox_Unchecked;
+
+            // Expert mode
+            Tb_settings_content_expertmode_icon = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_expertmode_label = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_expertmode_desc = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_expertmode_checkbox = Add(settingsPanel, new CheckBox());
+            Tb_settings_content_expertmode_checkbox.Checked += Tb_settings_content_expertmode_checkbox_Checked;
+            Tb_settings_content_expertmode_checkbox.Unchecked += Tb_settings_content_expertmode_checkbox_Unchecked;
+
+            // Online services
+            Tb_settings_content_enable_online_services_icon = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_enable_online_services_label = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_enable_online_services_desc = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_enable_online_services_checkbox = Add(settingsPanel, new CheckBox());
+            Tb_settings_content_enable_online_services_checkbox.Checked += Tb_settings_content_enable_online_services_checkbox_Checked;
+            // This handler pair is shared with the first-setup checkbox, so both boxes drive the
+            // same setting logic.
+            Tb_settings_content_enable_online_services_checkbox.Unchecked += Tb_settings_content_enable_online_services_Unchecked;
+
+            // App autostart
+            Tb_settings_content_appautostart_icon = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_appautostart_label = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_appautostarte_desc = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_appautostart_combobox = Add(settingsPanel, new ComboBox());
+            Tb_settings_content_appautostart_combobox.PreviewMouseWheel += ComboBox_PreviewMouseWheel_stopScrolling;
+            // This handler is shared with the first-setup autostart ComboBox.
+            Tb_settings_content_appautostart_combobox.SelectionChanged += Tb_settings_content_appautostart_combobox_SelectionChanged;
+
+            // Start app minimized
+            Tb_settings_content_StartAppMinimized_icon = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_StartAppMinimized_label = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_StartAppMinimized_desc = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_StartAppMinimized_checkbox = Add(settingsPanel, new CheckBox());
+            Tb_settings_content_StartAppMinimized_checkbox.Checked += Tb_settings_content_StartAppMinimized_checkbox_Checked;
+            Tb_settings_content_StartAppMinimized_checkbox.Unchecked += Tb_settings_content_StartAppMinimized_Unchecked;
+
+            // Stay open in background
+            Tb_settings_content_AppStayOpenInBackground_icon = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_AppStayOpenInBackground_label = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_AppStayOpenInBackground_desc = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_AppStayOpenInBackground_checkbox = Add(settingsPanel, new CheckBox());
+            Tb_settings_content_AppStayOpenInBackground_checkbox.Checked += Tb_settings_content_AppStayOpenInBackground_checkbox_Checked;
+            Tb_settings_content_AppStayOpenInBackground_checkbox.Unchecked += Tb_settings_content_AppStayOpenInBackground_Unchecked;
+
+            // Minimize to tray
+            Tb_settings_content_Minimize_to_tray_icon = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_Minimize_to_tray_label = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_Minimize_to_tray_desc = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_Minimize_to_tray_checkbox = Add(settingsPanel, new CheckBox());
+            Tb_settings_content_Minimize_to_tray_checkbox.Checked += Tb_settings_content_Minimize_to_tray_checkbox_Checked;
+            Tb_settings_content_Minimize_to_tray_checkbox.Unchecked += Tb_settings_content_Minimize_to_tray_Unchecked;
+
+            // Username
+            Tb_settings_content_username_icon = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_username_label = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_username_desc = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_username_input = Add(settingsPanel, new TextBox());
+            Tb_settings_content_username_savebutton = Add(settingsPanel, new Button());
+            // The username is read from the input only when save is clicked. It is not committed
+            // on typing.
+            Tb_settings_content_username_savebutton.Click += Tb_settings_content_username_saveButton_Click;
+
+            // Theme
+            Tb_settings_content_theme_icon = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_theme_label = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_theme_desc = Add(settingsPanel, new TextBlock());
+            ComboBox_theme_settingstab = Add(settingsPanel, new ComboBox());
+            // This handler is shared with ComboBox_theme on the first-setup page, so the handler
+            // must accept either box as sender.
+            ComboBox_theme_settingstab.SelectionChanged += ComboBox_theme_SelectionChanged;
+            ComboBox_theme_settingstab.PreviewMouseWheel += ComboBox_PreviewMouseWheel_stopScrolling;
+
+            // Follow system theme
+            Tb_settings_content_SwitchAppThemeOnSystemDarkModeState_icon = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_SwitchAppThemeOnSystemDarkModeState_label = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_SwitchAppThemeOnSystemDarkModeState_desc = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_SwitchAppThemeOnSystemDarkModeState_checkbox = Add(settingsPanel, new CheckBox());
+            Tb_settings_content_SwitchAppThemeOnSystemDarkModeState_checkbox.Checked += Tb_settings_content_SwitchAppThemeOnSystemDarkModeState_checkbox_Checked;
+            Tb_settings_content_SwitchAppThemeOnSystemDarkModeState_checkbox.Unchecked += Tb_settings_content_SwitchAppThemeOnSystemDarkModeState_checkbox_Unchecked;
+
+            // New dark theme colors for Mica
+            Tb_settings_content_UseNewDarkThemeColorsForWin11Mica_icon = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_UseNewDarkThemeColorsForWin11Mica_label = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_UseNewDarkThemeColorsForWin11Mica_desc = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_UseNewDarkThemeColorsForWin11Mica_checkbox = Add(settingsPanel, new CheckBox());
+            Tb_settings_content_UseNewDarkThemeColorsForWin11Mica_checkbox.Checked += Tb_settings_content_UseNewDarkThemeColorsForWin11Mica_checkbox_Checked;
+            Tb_settings_content_UseNewDarkThemeColorsForWin11Mica_checkbox.Unchecked += Tb_settings_content_UseNewDarkThemeColorsForWin11Mica_checkbox_Unchecked;
+
+            // Reset settings
+            Tb_settings_content_resetsettings_icon = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_resetsettings_label = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_resetsettings_desc = Add(settingsPanel, new TextBlock());
+            Tb_settings_content_resetsettings_button = Add(settingsPanel, new Button());
+            Tb_settings_content_resetsettings_button.Click += Tb_settings_content_resetsettings_Button_Click;
+        }
+
+        /// <summary>
+        /// Builds the help tab with about, tab info, version table and contact cards.
+        /// </summary>
+        private void BuildHelpTab()
+        {
+            // The help tab is index 11 and the last TabItem. Button_Open_Tab_Help and
+            // Button_Open_Tab_Settings switch to it and to the settings tab.
+            tabControl.Items.Add(Tab_Help = new TabItem());
+            Tab_Help.Content = stackpanel_helptab_allcontent = new StackPanel();
+
+            // About this app
+            border_help_aboutthisapp_grid = Add(stackpanel_helptab_allcontent, new Grid());
+            border_help_aboutthisapp = Add(border_help_aboutthisapp_grid, new Border());
+            border_help_aboutthisapp.Child = wp_help = new WrapPanel();
+            tb_help = Add(wp_help, new TextBlock());
+            tb_help_text = Add(wp_help, new TextBlock());
+
+            // Tabs and version info
+            wrappanel_help_TabsAndVersioninfo = Add(stackpanel_helptab_allcontent, new Grid());
+            wrappanel_help_TabsAndVersioninfo.ColumnDefinitions.Add(helpcol0 = new ColumnDefinition());
+            wrappanel_help_TabsAndVersioninfo.ColumnDefinitions.Add(helpcol1 = new ColumnDefinition());
+            wrappanel_help_TabsAndVersioninfo.ColumnDefinitions.Add(helpcol2 = new ColumnDefinition());
+            // This grid has three columns and one row. The tab info card gets no column, so it
+            // lands in column 0. The version table goes in column 1 and the contact card in column
+            // 2.
+            wrappanel_help_TabsAndVersioninfo.RowDefinitions.Add(helprow1 = new RowDefinition());
+
+            border_help_Tabsinfo_grid = Add(wrappanel_help_TabsAndVersioninfo, new Grid());
+            border_help_Tabsinfo = Add(border_help_Tabsinfo_grid, new Border());
+            border_help_Tabsinfo.Child = grid_help_Tabsinfo = new Grid();
+            grid_help_Tabsinfo.RowDefinitions.Add(grid_help_Tabsinfo_Row_AdmiFile = new RowDefinition());
+            grid_help_Tabsinfo.RowDefinitions.Add(grid_help_Tabsinfo_Row_Software = new RowDefinition());
+            grid_help_Tabsinfo.RowDefinitions.Add(grid_help_Tabsinfo_Row_betafeatures = new RowDefinition());
+            textblock_help_tabs = Add(grid_help_Tabsinfo, new TextBlock());
+            wrappanel_help_TabsAndVersioninfo_betafeatures_title = Add(grid_help_Tabsinfo, new TextBlock());
+            wrappanel_help_TabsAndVersioninfo_betafeatures_text = Add(grid_help_Tabsinfo, new TextBlock());
+
+            // Version table
+            border_help_Versioninfo_grid = Add(wrappanel_help_TabsAndVersioninfo, new Grid());
+            // Column 1 of the help grid.
+            Grid.SetColumn(border_help_Versioninfo_grid, 1);
+            border_help_Versioninfo = Add(border_help_Versioninfo_grid, new Border());
+            var versionTable = new Grid();
+            border_help_Versioninfo.Child = versionTable;
+            versionTable.RowDefinitions.Add(border_help_Versioninfo_Grid_Rows_LicenseFile = new RowDefinition());
+            versionTable.RowDefinitions.Add(border_help_Versioninfo_Grid_Rows_AppDeploy = new RowDefinition());
+            versionTable.RowDefinitions.Add(border_help_Versioninfo_Grid_Rows_AppDeployData = new RowDefinition());
+            versionTable.RowDefinitions.Add(border_help_Versioninfo_Grid_Rows_AdmiFile = new RowDefinition());
+            versionTable.RowDefinitions.Add(border_help_Versioninfo_Grid_Rows_AdmiBot = new RowDefinition());
+            textblock_product_name = Add(versionTable, new TextBlock());
+            Button_OpenInfoDialog = Add(versionTable, new Button());
+            // The button's name and its handler name differ: Button_OpenInfoDialog is wired to
+            // BtnShowDiagnostics_Click.
+            Button_OpenInfoDialog.Click += BtnShowDiagnostics_Click;
+            textblock_creator_name = Add(versionTable, new TextBlock());
+            textblock_version_number_IxnoVio_table_column1 = Add(versionTable, new TextBlock());
+            textblock_version_number_IxnoVio_table_column2 = Add(versionTable, new TextBlock());
+            textblock_version_number_IxnoVio_table_column3 = Add(versionTable, new TextBlock());
+            textblock_version_number_IxnoVio_name = Add(versionTable, new TextBlock());
+            textblock_version_number_IxnoVio_type = Add(versionTable, new TextBlock());
+            textblock_version_number_IxnoVio_version = Add(versionTable, new TextBlock());
+            textblock_version_number_gui_name = Add(versionTable, new TextBlock());
+            textblock_version_number_gui_type = Add(versionTable, new TextBlock());
+            textblock_version_number_gui_version = Add(versionTable, new TextBlock());
+            textblock_version_number_admicore_name = Add(versionTable, new TextBlock());
+            textblock_version_number_admicore_type = Add(versionTable, new TextBlock());
+            textblock_version_number_admicore_version = Add(versionTable, new TextBlock());
+            textblock_version_number_licensefile_name = Add(versionTable, new TextBlock());
+            textblock_version_number_licensefile_type = Add(versionTable, new TextBlock());
+            textblock_version_number_licensefile_version = Add(versionTable, new TextBlock());
+            textblock_version_number_monitoring_name = Add(versionTable, new TextBlock());
+            textblock_version_number_monitoring_type = Add(versionTable, new TextBlock());
+            textblock_version_number_monitoring_version = Add(versionTable, new TextBlock());
+            textblock_version_number_krb_appdeploy_name = Add(versionTable, new TextBlock());
+            textblock_version_number_krb_appdeploy_type = Add(versionTable, new TextBlock());
+            textblock_version_number_krb_appdeploy_version = Add(versionTable, new TextBlock());
+            textblock_version_number_krb_appdeploy_files_name = Add(versionTable, new TextBlock());
+            textblock_version_number_krb_appdeploy_files_type = Add(versionTable, new TextBlock());
+            textblock_version_number_krb_appdeploy_files_version = Add(versionTable, new TextBlock());
+            textblock_version_number_ad_control_name = Add(versionTable, new TextBlock());
+            textblock_version_number_ad_type = Add(versionTable, new TextBlock());
+            textblock_version_number_ad_control_version = Add(versionTable, new TextBlock());
+            textblock_version_number_AdmiFile_name = Add(versionTable, new TextBlock());
+            textblock_version_number_AdmiFile_type = Add(versionTable, new TextBlock());
+            textblock_version_number_AdmiFile_version = Add(versionTable, new TextBlock());
+            textblock_version_number_AdmiBot_name = Add(versionTable, new TextBlock());
+            textblock_version_number_AdmiBot_type = Add(versionTable, new TextBlock());
+            textblock_version_number_AdmiBot_version = Add(versionTable, new TextBlock());
+
+            // Contact
+            border_helptab_contact_grid = Add(wrappanel_help_TabsAndVersioninfo, new Grid());
+            // Column 2 of the help grid.
+            Grid.SetColumn(border_helptab_contact_grid, 2);
+            border_helptab_contact = Add(border_helptab_contact_grid, new Border());
+            border_helptab_contact.Child = WrapPanel_helptab_contact = new WrapPanel();
+            textblock_contact_label = Add(WrapPanel_helptab_contact, new TextBlock());
+            textblock_contact_icon = Add(WrapPanel_helptab_contact, new Border());
+            Button_OpenPrivacyPolicy = Add(WrapPanel_helptab_contact, new Button());
+            Button_OpenPrivacyPolicy.Click += Button_OpenPrivacyPolicy_Click;
+            WrapPanel_helptab_contact_spacerline = Add(WrapPanel_helptab_contact, new Border());
+            WrapPanel_helptab_contact_row1 = Add(WrapPanel_helptab_contact, new WrapPanel());
+            textblock_contact_text = Add(WrapPanel_helptab_contact_row1, new TextBlock());
+            textblock_contact_mailadress = Add(WrapPanel_helptab_contact_row1, new TextBlock());
+            // The mail address TextBlock acts as a link through these three mouse handlers. It has
+            // no keyboard access.
+            textblock_contact_mailadress.MouseEnter += Textblock_border_bottomLink_MouseEnter;
+            textblock_contact_mailadress.MouseLeave += Textblock_border_bottomLink_MouseLeave;
+            textblock_contact_mailadress.MouseDown += Textblock_border_bottomLink_MouseDown;
+            textblock_contact_text_after = Add(WrapPanel_helptab_contact_row1, new TextBlock());
+            WrapPanel_helptab_contact_desc = Add(WrapPanel_helptab_contact, new WrapPanel());
+            textblock_contact_desc = Add(WrapPanel_helptab_contact_desc, new TextBlock());
+        }
+
+        /// <summary>
+        /// Builds the first setup landing page and the first setup settings page.
+        /// </summary>
+        private void BuildFirstSetup()
+        {
+            // Landing page
+            scrollviewer_firstsetup_landingpage = Add(RootGrid, new ScrollViewer());
+            Grid.SetRow(scrollviewer_firstsetup_landingpage, 1);
+            scrollviewer_firstsetup_landingpage.Content = grid_firstsetup_landingpage_allcontent = new Grid();
+            FirstSetup_landingpage_MainBorder = Add(grid_firstsetup_landingpage_allcontent, new Border());
+            FirstSetup_landingpage_MainBorder.Child = FirstSetup_landingpage_MainBorder_desc = new WrapPanel();
+            tb_firstsetup_landingpage_wrappannel_header = Add(FirstSetup_landingpage_MainBorder_desc, new WrapPanel());
+            tb_firstsetup_landingpage_wrappannel_header_applogo = Add(tb_firstsetup_landingpage_wrappannel_header, new WrapPanel());
+            tb_firstsetup_landingpage_wrappannel_border_header_applogo = Add(tb_firstsetup_landingpage_wrappannel_header_applogo, new Border());
+            tb_firstsetup_landingpage_wrappannel_header_title = Add(tb_firstsetup_landingpage_wrappannel_header, new WrapPanel());
+            firstsetup_landingpage_app_title = Add(tb_firstsetup_landingpage_wrappannel_header_title, new TextBlock());
+            LanguageSelector_Firstsetup = Add(FirstSetup_landingpage_MainBorder_desc, new ComboBox());
+            LanguageSelector_Firstsetup.PreviewMouseWheel += ComboBox_PreviewMouseWheel_stopScrolling;
+            // This is separate from LanguageSelector in settings, with its own handler.
+            LanguageSelector_Firstsetup.SelectionChanged += LanguageSelector_Firstsetup_SelectionChanged;
+            Wrappanel_FirstSetup_FeaturePresentation = Add(FirstSetup_landingpage_MainBorder_desc, new WrapPanel());
+            FirstSetup_FeaturePresentation_KRBAppDeploy_Point = Add(Wrappanel_FirstSetup_FeaturePresentation, new TextBlock());
+            FirstSetup_FeaturePresentation_KRBAppDeploy_Desc = Add(Wrappanel_FirstSetup_FeaturePresentation, new TextBlock());
+            Button_firstsetup_landingpage_nextpage = Add(FirstSetup_landingpage_MainBorder_desc, new Button());
+            Button_firstsetup_landingpage_nextpage.Click += Button_firstsetup_landingpage_nextpage_Click;
+
+            // Settings page
+            firstsetup_scrollviewer = Add(RootGrid, new ScrollViewer());
+            Grid.SetRow(firstsetup_scrollviewer, 1);
+            firstsetup_scrollviewer.Content = grid_firstsetup_allcontent = new Grid();
+            FirstSetup_MainBorder = Add(grid_firstsetup_allcontent, new Border());
+            var firstSetupPanel = new StackPanel();
+            FirstSetup_MainBorder.Child = firstSetupPanel;
+            tb_firstsetup_settings_wrappannel_border_header_applogo = Add(firstSetupPanel, new Border());
+            tb_firstsetup_desc_text = Add(firstSetupPanel, new TextBlock());
+            username_input_firstsetup = Add(firstSetupPanel, new TextBox());
+            username_input_firstsetup_error = Add(firstSetupPanel, new TextBlock());
+            ComboBox_theme = Add(firstSetupPanel, new ComboBox());
+            // This shares the handler with ComboBox_theme_settingstab.
+            ComboBox_theme.SelectionChanged += ComboBox_theme_SelectionChanged;
+            ComboBox_theme.PreviewMouseWheel += ComboBox_PreviewMouseWheel_stopScrolling;
+            Tb_settings_content_enable_online_services_desc_firstsetup = Add(firstSetupPanel, new TextBlock());
+            Tb_settings_content_enable_online_services_checkbox_firstsetup = Add(firstSetupPanel, new CheckBox());
+            // These reuse the settings-tab handlers, so toggling here has the same effect as the
+            // settings checkbox.
+            Tb_settings_content_enable_online_services_checkbox_firstsetup.Checked += Tb_settings_content_enable_online_services_checkbox_Checked;
+            Tb_settings_content_enable_online_services_checkbox_firstsetup.Unchecked += Tb_settings_content_enable_online_services_Unchecked;
+            Tb_settings_content_appautostarte_desc_firstsetup = Add(firstSetupPanel, new TextBlock());
+            Tb_settings_content_appautostart_combobox_firstsetup = Add(firstSetupPanel, new ComboBox());
+            Tb_settings_content_appautostart_combobox_firstsetup.PreviewMouseWheel += ComboBox_PreviewMouseWheel_stopScrolling;
+            Tb_settings_content_appautostart_combobox_firstsetup.SelectionChanged += Tb_settings_content_appautostart_combobox_SelectionChanged;
+            Button_closeFirstSetupWindow = Add(firstSetupPanel, new Button());
+            // This button ends the first setup. The username error TextBlock above is the place
+            // where validation output is shown.
+            Button_closeFirstSetupWindow.Click += Button_closeFirstSetupWindow_Click;
+        }
+
+        /// <summary>
+        /// Builds the assistant popup, the notification popup and the tutorial overlay.
+        /// </summary>
+        private void BuildPopups()
+        {
+            // Assistant popup
+            AdmiBotPopup = Add(RootGrid, new Popup());
+            // Closed fires however the popup closes, not only from a button in it.
+            AdmiBotPopup.Closed += AdmiBotPopup_Closed;
+            AdmiBotPopup.Child = AdmiBotPopup_border = new Border();
+            var admiBotPanel = new StackPanel();
+            AdmiBotPopup_border.Child = admiBotPanel;
+            AdmiBotPopup_header_icon = Add(admiBotPanel, new TextBlock());
+            AdmiBotPopup_header_label = Add(admiBotPanel, new TextBlock());
+            AdmiBotPopup_header_label_versionnumber_label = Add(admiBotPanel, new TextBlock());
+            AdmiBotPopup_header_label_versionnumber = Add(admiBotPanel, new TextBlock());
+            ClearAdmiBotOutput = Add(admiBotPanel, new Button());
+            ClearAdmiBotOutput.Click += ClearAdmiBotOutput_Click;
+            AdmiBotPopup_label_spacer = Add(admiBotPanel, new Border());
+            ChatOutput = Add(admiBotPanel, new RichTextBox());
+            UserInput = Add(admiBotPanel, new TextBox());
+            // PreviewKeyDown tunnels before the TextBox processes the key. The handler sees keys
+            // such as Enter before the TextBox acts on them, despite its name.
+            UserInput.PreviewKeyDown += UserInput_KeyDown;
+            // TextChanged fires on every edit, including text set from code, for example clearing
+            // the box after sending.
+            UserInput.TextChanged += UserInput_TextChanged;
+            SendButton = Add(admiBotPanel, new Button());
+            SendButton.Click += SendButton_Click;
+
+            // Notification popup
+            MessagePopup = Add(RootGrid, new Popup());
+            MessagePopup.Closed += MessagePopup_Closed;
+            MessagePopup.Child = MessagePopup_border = new Border();
+            var messagePanel = new StackPanel();
+            MessagePopup_border.Child = messagePanel;
+            MessagePopup_label_NotificationNumber = Add(messagePanel, new TextBlock());
+            Button_border_bottom_updatemessage = Add(messagePanel, new Button());
+            Button_border_bottom_updatemessage.Click += Button_border_bottom_updatemessage_Click;
+            ClearNotificationPopup = Add(messagePanel, new Button());
+            ClearNotificationPopup.Click += ClearNotificationPopup_Click;
+            MessagePopup_label_spacer = Add(messagePanel, new Border());
+            MessageList = Add(messagePanel, new ListView());
+            // The list is handled on Loaded, so the handler runs when the ListView first enters
+            // the visual tree. That can come before any popup content exists.
+            MessageList.Loaded += MessageList_Loaded;
+
+            // Tutorial overlay
+            border_tutorial = Add(RootGrid, new Border());
+            Grid.SetRow(border_tutorial, 1);
+            border_tutorial.Child = ScrollViewer_border_tutorial = new ScrollViewer();
+            ScrollViewer_border_tutorial.Content = grid_tutorial_usageinfo = new Grid();
+            border_tutorial_usageinfo = Add(grid_tutorial_usageinfo, new Rectangle());
+            grid_tutorial_usageinfo_columns = Add(grid_tutorial_usageinfo, new Grid());
+            // The close button is the only wired control in the overlay, so it is the way to
+            // dismiss it from this layout.
+            border_tutorial_closeButton = Add(grid_tutorial_usageinfo_columns, new Button());
+            border_tutorial_closeButton.Click += Border_tutorial_closeButton_Click;
+        }
+    }
+}
