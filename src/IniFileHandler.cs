@@ -8,7 +8,6 @@ using MessageBox = IxnoVio.App.MessageBoxHelper;
 using static IxnoVio.App;
 using System.Net.NetworkInformation;
 using System.Windows.Markup;
-using static IxnoVio.Dashboard;
 using System.Security.Claims;
 
 

@@ -52,7 +52,7 @@ namespace IxnoVio
             }
         }
 
-        private static string QuoteArgument(string value, string quoteReplacement)
+        internal static string QuoteArgument(string value, string quoteReplacement)
         {
             return "\"" + (value ?? string.Empty).Replace("\"", quoteReplacement) + "\"";
         }
@@ -83,7 +83,7 @@ namespace IxnoVio
             }
         }
 
-        private void StartBITSDownload(string url, string destination, IProgress<int> progress)
+        internal static void StartBITSDownload(string url, string destination, IProgress<int> progress)
         {
             Process process = new Process
             {
@@ -149,7 +149,7 @@ namespace IxnoVio
             }
         }
 
-        private int ExecuteProcess(string fileName, string arguments)
+        internal static int ExecuteProcess(string fileName, string arguments)
         {
             ProcessStartInfo startInfo = new ProcessStartInfo
             {

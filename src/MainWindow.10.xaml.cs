@@ -26,7 +26,6 @@ using System.Runtime.Serialization.Json;
 
 using Microsoft.Win32;
 
-using WpfAnimatedGif;
 
 using Color = System.Windows.Media.Color;
 using ColorConverter = System.Windows.Media.ColorConverter;
@@ -46,12 +45,6 @@ namespace IxnoVio
     /// </summary>
     public partial class MainWindow : Window
     {
-        public string Username { get; set; }
-        /// <summary>
-        /// A DispatcherTimer raises Tick on the UI thread, so the handler can touch controls
-        /// directly.
-        /// </summary>
-        private DispatcherTimer Timer_AutoSetDisplayBrightness { get; set; }
 
         /// <summary>
         /// Both imports are bound by ordinal, not by export name, so the C# method names have no

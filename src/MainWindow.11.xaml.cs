@@ -19,10 +19,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Resources;
 using System.Windows.Threading;
-using LorneVan;
 using Microsoft.Win32;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 
 namespace IxnoVio
 {
@@ -43,17 +40,30 @@ namespace IxnoVio
         [DllImport("dxva2.dll", SetLastError = true)]
         private static extern bool DestroyPhysicalMonitors(uint dwPhysicalMonitorArraySize, PhysicalMonitor[] pPhysicalMonitorArray);
 
-        public VisibleData _visibleData;
         public int? AlreadySetDisplayBrightnessInt;
 
         // https://learn.microsoft.com/de-de/windows/win32/api/dwmapi/ne-dwmapi-dwmwindowattribute
+        private const int DWMWA_USE_IMMERSIVE_DARK_MODE_BEFORE_20H1 = 19;
         private const int DWMWA_USE_IMMERSIVE_DARK_MODE = 20;
 
-        private System.Windows.Media.Brush _brushNormal { get; set; }
+        [DllImport("dwmapi.dll")]
+        private static extern int DwmSetWindowAttribute(IntPtr hwnd, int attr, ref int attrValue, int attrSize);
 
-        private bool Var_CurrentlyRunningWinUpdateCheck { get; set; } = false;
+        // Window style access for the caption and the minimize/maximize buttons
+        private const int GWL_STYLE = -16;
+        private const int WS_CAPTION = 0xC00000;
+        private const int WS_MINIMIZEBOX = 0x20000;
+        private const int WS_MAXIMIZEBOX = 0x10000;
 
-        public int NotificationMessagesCount { get; set; } = 0;
+        [DllImport("user32.dll")]
+        private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
+
+        [DllImport("user32.dll")]
+        private static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
+
+        // Broadcasts a setting change, so Windows and the apps pick up a new theme
+        [DllImport("user32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+        private static extern IntPtr SendMessageTimeout(IntPtr hWnd, uint Msg, IntPtr wParam, string lParam, uint fuFlags, uint uTimeout, out IntPtr lpdwResult);
 
         /// <summary>
         /// Demo only: shows the progress dialog for about one second and then closes it. Awaiting
@@ -579,6 +589,21 @@ namespace IxnoVio
             NotificationBellButton_CurrentNumber.Text = string.Format("{0}", NotificationMessagesCount);
         }
 
+        private void Button_Open_Tab_Help_Click(object sender, RoutedEventArgs e)
+        {
+            App.LogMessage("[TabBar] Button Button_Open_Tab_Help clicked");
+            // Selecting first: TabControl_SelectionChanged resets the Tag, so it is set afterwards.
+            Tab_Help.IsSelected = true;
+            Button_Open_Tab_Help.Tag = "Active";
+        }
+
+        private void Button_Open_Tab_Settings_Click(object sender, RoutedEventArgs e)
+        {
+            App.LogMessage("[TabBar] Button Button_Open_Tab_Settings clicked");
+            Tab_Settings.IsSelected = true;
+            Button_Open_Tab_Settings.Tag = "Active";
+        }
+
         private void ClearNotificationPopup_Click(object sender, RoutedEventArgs e)
         {
             App.LogMessage("[MessagePopup] Button ClearNotificationPopup_Click clicked");
@@ -696,6 +721,12 @@ namespace IxnoVio
         {
             // Simuliert das Laden von Daten (z.B. mit Task.Delay)
             return Task.Delay(5000); // Simuliert eine Verzögerung von 5 Sekunden
+        }
+
+        private void Button_devpage_EncryptLicenseFile_Click(object sender, RoutedEventArgs e)
+        {
+            App.LogMessage("[DevPage] Button Button_devpage_EncryptLicenseFile clicked");
+            EncryptLicenseFile();
         }
 
         /// <summary>
@@ -878,6 +909,83 @@ namespace IxnoVio
                 App.LogMessage("[CheckIfUpdateAgentAvailable] Microsoft Update Agent API is not available: " + ex);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Searches Windows Update for updates not yet installed. Callers run it on a worker
+        /// thread; the UI is only touched through the dispatcher.
+        /// </summary>
+        private async Task CheckWinUpdates(bool showResultsInMessageBoxes)
+        {
+            App.LogMessage("[CheckWinUpdates] Beginning");
+            Var_CurrentlyRunningWinUpdateCheck = true;
+
+            string buttonText = "";
+            Dispatcher.Invoke(() =>
+            {
+                buttonText = LoadingText_Button_WinUpdateCheck.Text;
+                LoadingText_Button_WinUpdateCheck.Text = "◞";
+                RotateTransformLadeKreis_Button_WinUpdateCheck.BeginAnimation(RotateTransform.AngleProperty, new DoubleAnimation
+                {
+                    From = 0,
+                    To = 360,
+                    Duration = TimeSpan.FromSeconds(1.25),
+                    RepeatBehavior = RepeatBehavior.Forever
+                });
+            });
+
+            string result;
+            WarningLevel warningLevel = WarningLevel.Info;
+            if (CheckIfUpdateAgentAvailable())
+            {
+                try
+                {
+                    // The search itself can take minutes, so it always runs off the UI thread
+                    List<string> updateTitles = await Task.Run(() =>
+                    {
+                        WUApiLib.ISearchResult searchResult = new WUApiLib.UpdateSession().CreateUpdateSearcher().Search("IsInstalled=0 and IsHidden=0");
+                        var titles = new List<string>();
+                        for (int i = 0; i < searchResult.Updates.Count; i++)
+                        {
+                            titles.Add(searchResult.Updates[i].Title);
+                        }
+                        return titles;
+                    });
+
+                    App.LogMessage("[CheckWinUpdates] Found " + updateTitles.Count + " Windows updates");
+                    result = updateTitles.Count == 0
+                        ? Application.Current.TryFindResource("Msg_WinUpdates_NoneAvailable") as string ?? "Windows is up to date, no updates available."
+                        : string.Format((Application.Current.TryFindResource("Msg_WinUpdates_Available") as string ?? "{0} Windows updates available:\\n{1}").Replace("\\n", Environment.NewLine), updateTitles.Count, string.Join(Environment.NewLine, updateTitles));
+                }
+                catch (Exception ex)
+                {
+                    App.LogMessage("[CheckWinUpdates] ERROR while searching for Windows updates: " + ex);
+                    result = string.Format(Application.Current.TryFindResource("Msg_WinUpdates_Error") as string ?? "Error while checking for Windows updates: {0}", ex.Message);
+                    warningLevel = WarningLevel.Error;
+                }
+            }
+            else
+            {
+                result = Application.Current.TryFindResource("Msg_WinUpdates_AgentNotAvailable") as string ?? "The Windows Update Agent is not available on this PC.";
+                warningLevel = WarningLevel.Error;
+            }
+
+            Dispatcher.Invoke(() =>
+            {
+                RotateTransformLadeKreis_Button_WinUpdateCheck.BeginAnimation(RotateTransform.AngleProperty, null);
+                LoadingText_Button_WinUpdateCheck.Text = buttonText;
+                Var_CurrentlyRunningWinUpdateCheck = false;
+
+                if (showResultsInMessageBoxes)
+                {
+                    App.MessageBoxHelper.Show(result, App.AppName ?? "", MessageBoxButton.OK, warningLevel == WarningLevel.Error ? MessageBoxImage.Error : MessageBoxImage.Information);
+                }
+                else
+                {
+                    AddMessageToNotificationPopup("WinUpdateCheck", warningLevel, result);
+                }
+            });
+            App.LogMessage("[CheckWinUpdates] Finished");
         }
     }
 }

@@ -158,7 +158,18 @@ namespace IxnoVio
         DispatcherTimer Timer_AutoUpdateCheck;
         DispatcherTimer Timer_autoSwitchDarkModeTimer;
         DispatcherTimer Timer_AutoSetDisplayBrightness;
+        DispatcherTimer? Timer_PowerScheme;
         System.Timers.Timer Timer_batteryTimer;
+
+        // Settings file handler, created in the constructor
+        private IniFileHandler iniFileHandler;
+
+        // AppDeploy installers, only created when AppDeploy is enabled
+        private MSIInstallationManager? _installationManager;
+        private EXEInstallationManager? _installationManagerexe;
+
+        // Cancelled when the app closes
+        private CancellationTokenSource _cancellationTokenSource;
 
         private bool Var_isBatteryLow = false;
 
@@ -339,10 +350,10 @@ namespace IxnoVio
                 {
                     App.LogMessage("[AppVerInfo] Version_LicenseFile: " + _visibleData.Var_Version_LicenseFile);
                 }
-                App.LogMessage("[AppVerInfo] Version_KRB_ServerMonitoring: " + _visibleData.Var_Version_KRB_ServerMonitoring);
-                App.LogMessage("[AppVerInfo] Version_KRB_AppDeploy: " + _visibleData.Var_Version_KRB_AppDeploy);
-                App.LogMessage("[AppVerInfo] Version_KRB_AppDeploy_data: " + _visibleData.Var_Version_KRB_AppDeploy_data);
-                App.LogMessage("[AppVerInfo] Version_KRB_AD_Control: " + _visibleData.Var_Version_KRB_AD_Control);
+                App.LogMessage("[AppVerInfo] Version_KRB_ServerMonitoring: " + _visibleData.Var_Version_PELBEDOR_ServerMonitoring);
+                App.LogMessage("[AppVerInfo] Version_KRB_AppDeploy: " + _visibleData.Var_Version_PELBEDOR_AppDeploy);
+                App.LogMessage("[AppVerInfo] Version_KRB_AppDeploy_data: " + _visibleData.Var_Version_PELBEDOR_AppDeploy_data);
+                App.LogMessage("[AppVerInfo] Version_KRB_AD_Control: " + _visibleData.Var_Version_PELBEDOR_AD_Control);
                 if (App.Var_AdmiFileEnabled)
                 {
                     App.LogMessage("[AppVerInfo] Version_AdmiFile: " + _visibleData.Var_Version_AdmiFile);
@@ -642,6 +653,13 @@ namespace IxnoVio
             }
 
             App.LogMessage("[AppStart] End constructor MainWindow");
+        }
+
+        private async void Button_dashboard_appupdate_icon_Click(object sender, RoutedEventArgs e)
+        {
+            App.LogMessage("[Dashboard] Button Button_dashboard_appupdate_icon clicked");
+            // A manual check: true lets the result reach the dashboard through UpdateResultEvent.
+            await new AppUpdateManager().CheckAndUpdateAppVersion(true);
         }
 
         private void MainWindow_SourceInitialized(object sender, EventArgs e)

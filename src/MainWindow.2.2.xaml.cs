@@ -38,8 +38,6 @@ using TextBox = System.Windows.Controls.TextBox;
 using ToolTip = System.Windows.Controls.ToolTip;
 using Timer = System.Timers.Timer;
 
-using IxnoVio.Resources;
-using IxnoVio.Classes;
 #endregion
 
 namespace IxnoVio
@@ -900,6 +898,9 @@ namespace IxnoVio
             }
         }
         #endregion
+
+        // Width below which the compact usage-info layout is used
+        private const double UsageInfoResponsiveBreakpoint = 900;
 
         private void Tb_dashboard_wrappannel_header_appupdate_border_all_SizeChanged(object sender, SizeChangedEventArgs e)
         {

@@ -440,6 +440,53 @@ namespace IxnoVio
             }
         }
 
+        // The dashboard checkbox switches usage logging for this run only; the setting above is
+        // what turns it on at start. The guards make both handlers no-ops when code sets IsChecked.
+        private void Tb_dashboard_writeusagelogs_checkbox_Checked(object sender, RoutedEventArgs e)
+        {
+            if (!Var_dashboard_localsystemstate_writelogfiles)
+            {
+                EnableDashboardWriteUsageLogs();
+                App.LogMessage("[Dashboard] Set Var_dashboard_localsystemstate_writelogfiles to True");
+            }
+        }
+        private void Tb_dashboard_writeusagelogs_checkbox_Unchecked(object sender, RoutedEventArgs e)
+        {
+            if (Var_dashboard_localsystemstate_writelogfiles)
+            {
+                Var_dashboard_localsystemstate_writelogfiles = false;
+                App.LogMessage("[Dashboard] Set Var_dashboard_localsystemstate_writelogfiles to False");
+            }
+        }
+
+        private void LanguageSelector_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ChangeAppLanguage((ComboBox)sender);
+        }
+        private void LanguageSelector_Firstsetup_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ChangeAppLanguage((ComboBox)sender);
+        }
+
+        /// <summary>
+        /// Saves the language code held in the selected item's Tag, swaps the merged
+        /// StringResources dictionary and asks for a restart, which loads the remaining texts.
+        /// </summary>
+        private void ChangeAppLanguage(ComboBox selector)
+        {
+            if (selector.SelectedItem is ComboBoxItem { Tag: string code })
+            {
+                IniFileHandler.Var_AppLangCode = code;
+                IniFileHandler.WriteIntoSettingsIni("AppLangCode", code);
+                App.LogMessage("[Settings] Changed AppLangCode to " + code);
+
+                App.Instance.LoadLanguageDictionary(code);
+
+                UpdateTrayIconTexts();
+                RestartBorder.Visibility = Visibility.Visible;
+            }
+        }
+
         /// <summary>
         /// Besides flipping the flag, this starts or stops the update timer straight away. It is
         /// the only toggle in this file that starts a timer as a side effect, apart from dark mode.

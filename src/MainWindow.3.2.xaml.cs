@@ -14,13 +14,11 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Forms = System.Windows.Forms;
 using Drawing = System.Drawing;
-using static IxnoVio.GetPCHardwareType;
 using System.Management;
 using IoPath = System.IO.Path;
 using NIcon = System.Drawing.Icon;
 using System.Windows.Input;
 using System.Resources;
-using IniFile;
 using Microsoft.Win32;
 using System.ComponentModel;
 using System.CodeDom;
@@ -32,20 +30,6 @@ namespace IxnoVio
 {
     public partial class MainWindow : Window
     {
-        public VisibleData _visibleData;
-
-        public string Username { get; set; }
-
-        public bool Var_CloseAppWithoutAsking_enabled { get; set; }
-
-        public bool Var_dashboard_localsystemstate_writelogfiles { get; set; }
-
-        public string Var_logFolder { get; set; }
-        private Brush _brushNormal { get; set; }
-        private Brush _brushAttention { get; set; }
-        private Brush _brushWarning { get; set; }
-
-        public bool SkipFunctions { get; set; }
 
         /// <summary>
         /// The compact layout stacks the three items in rows 0 to 2, each spanning all five
@@ -336,6 +320,18 @@ namespace IxnoVio
             Var_notifyIcon.Dispose();
             RestartProgram();
         }
+
+        private void Button_app_restart_Click(object sender, RoutedEventArgs e)
+        {
+            App.LogMessage("[Dashboard] Button Button_app_restart clicked");
+            MenuItemRestartApp_Click(sender, e);
+        }
+
+        private void RestartText_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            // Restart after a language change, so the new texts are loaded.
+            Button_app_restart_Click(sender, e);
+        }
         private void MenuItemExit_Click(object sender, EventArgs e)
         {
             Var_notifyIcon.Dispose();
@@ -373,14 +369,6 @@ namespace IxnoVio
         private Forms.ToolStripMenuItem _trayMenuItemShowHide;
         private Forms.ToolStripMenuItem _trayMenuItemRestart;
         private Forms.ToolStripMenuItem _trayMenuItemExit;
-
-        private bool TrayIconActive { get; set; }
-
-        private System.Timers.Timer Timer_batteryTimer { get; set; }
-
-        private bool Var_isBatteryLow { get; set; }
-
-        private Forms.NotifyIcon Var_notifyIcon { get; set; }
 
         /// <summary>
         /// InitializeBrushCache must run before the monitors start, because they and the battery
@@ -702,6 +690,30 @@ namespace IxnoVio
         }
 
         /// <summary>
+        /// Shows the same technical block as the support mail in the diagnostics dialog.
+        /// </summary>
+        private void BtnShowDiagnostics_Click(object sender, RoutedEventArgs e)
+        {
+            App.LogMessage("[HelpTab] Button Button_OpenInfoDialog clicked");
+
+            string text =
+                "App version: " + _visibleData.CurrentAppVersionStable + "\n" +
+                "Build version: " + _visibleData.CurrentAppVersionDev + "\n" +
+                "Version_MainAppGUI: " + _visibleData.Var_Version_MainAppGUI + "\n" +
+                "Version_AdmiCore: " + _visibleData.Var_Version_AdmiCore + "\n" +
+                (string.IsNullOrEmpty(_visibleData.Var_Version_LicenseFile) ? "" : "Version_LicenseFile: " + _visibleData.Var_Version_LicenseFile + "\n") +
+                "Version_PELBEDOR_ServerMonitoring: " + _visibleData.Var_Version_PELBEDOR_ServerMonitoring + "\n" +
+                (AppDeployEnabled ? "Version_PELBEDOR_AppDeploy: " + _visibleData.Var_Version_PELBEDOR_AppDeploy + "\n" : "") +
+                (AppDeployEnabled ? "Version_PELBEDOR_AppDeploy_data: " + _visibleData.Var_Version_PELBEDOR_AppDeploy_data + "\n" : "") +
+                "Version_PELBEDOR_AD_Control: " + _visibleData.Var_Version_PELBEDOR_AD_Control + "\n" +
+                (App.Var_AdmiFileEnabled == true ? "Version_AdmiFile: " + _visibleData.Var_Version_AdmiFile + "\n" : "") +
+                (App.Var_AdmiBotEnabled == true ? "Version_AdmiBot: " + _visibleData.Var_Version_AdmiBot + "\n" : "") +
+                "App start time: " + App.Instance.ShowAppStartTime;
+
+            new DiagInfosDialog(text, _visibleData.Var_app_accent_color) { Owner = this }.ShowDialog();
+        }
+
+        /// <summary>
         /// While the pointer is over the support link, the hand cursor is forced on the whole
         /// application. Leaving the link resets it to null, which hands cursor choice back to each
         /// element.
@@ -782,6 +794,43 @@ namespace IxnoVio
             // Logs the full argument list last, so the entry appears even after an elevation
             // attempt that failed.
             App.LogMessage($"[CheckArgumentsMainWindow] {string.Join(" ", App.Instance.CommandLineArgs)}");
+        }
+
+        /// <summary>
+        /// Encrypts a licence JSON picked by the user into licenses_json.enc in the same folder.
+        /// EncryptionHelper.EncryptFile reports its own errors and then rethrows.
+        /// </summary>
+        private void EncryptLicenseFile()
+        {
+            App.LogMessage("[EncryptLicenseFile] Beginning");
+            var openFileDialog = new Microsoft.Win32.OpenFileDialog
+            {
+                Filter = "JSON files (*.json)|*.json|All files (*.*)|*.*",
+                FilterIndex = 1,
+                RestoreDirectory = true
+            };
+
+            if (openFileDialog.ShowDialog() != true)
+            {
+                App.LogMessage("[EncryptLicenseFile] No file selected");
+                return;
+            }
+
+            string outputFilePath = IoPath.Combine(IoPath.GetDirectoryName(openFileDialog.FileName) ?? "", "licenses_json.enc");
+            try
+            {
+                EncryptionHelper.EncryptFile(openFileDialog.FileName, outputFilePath);
+                App.MessageBoxHelper.Show(
+                    string.Format(Application.Current.TryFindResource("Msg_LicenseFileEncrypted") as string ?? "The license file was encrypted and saved as {0}", outputFilePath),
+                    App.AppName ?? "",
+                    MessageBoxButton.OK,
+                    MessageBoxImage.Information
+                );
+            }
+            catch (Exception ex)
+            {
+                App.LogMessage("[EncryptLicenseFile] ERROR: " + ex.Message);
+            }
         }
     }
 }

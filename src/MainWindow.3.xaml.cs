@@ -34,73 +34,6 @@ namespace IxnoVio
 {
     public partial class MainWindow : Window
     {
-        private void CheckArgumentsMainWindow()
-        {
-            App.LogMessage($"[CheckArgumentsMainWindow] Beginning");
-
-            // A single argument with dev mode off turns console logging off and returns before any
-            // switch below is checked.
-            if (App.Instance.CommandLineArgs.Length == 1 && (!App.Var_DevModeEnabled))
-            {
-                App.Var_ConsoleLoggingEnabled = false;
-                return;
-            }
-
-            // This block does not return, so the /admin check below still runs after the encryptor
-            // finishes.
-            if (App.Instance.CommandLineArgs.Contains("/encryptlicensefile"))
-            {
-                SkipFunctions = true;
-                App.LogMessage($"[CheckArgumentsMainWindow] Launching into License file encryptor");
-                EncryptLicenseFile();
-            }
-
-            // The relaunch sets no Arguments, so the elevated instance starts without /admin and
-            // does not come back here to relaunch again.
-            if (App.Instance.CommandLineArgs.Contains("/admin") && !App.Instance.CommandLineArgs.Contains("/createuser"))
-            {
-                try
-                {
-                    Process proc = new Process();
-                    proc.StartInfo = new ProcessStartInfo(Path.Combine(Path.GetDirectoryName(System.Environment.GetCommandLineArgs()[0]), "IxnoVio.exe"))
-                    {
-                        // The runas verb only takes effect with UseShellExecute set to true. If
-                        // the user declines the elevation prompt, Process.Start throws, the catch
-                        // below reports it, and this instance carries on without elevation.
-                        Verb = "runas",
-                        UseShellExecute = true
-                    };
-                    Process.Start(proc.StartInfo);
-                    // The current process is killed as soon as the elevated one has started.
-                    // Nothing after this point runs in that case, including the argument log line
-                    // at the end.
-                    var currentProc = Process.GetCurrentProcess();
-                    currentProc.Kill();
-                }
-                catch (Exception restartLoopException)
-                {
-                    App.LogMessage($"[CheckArgumentsMainWindow] ERROR while starting the app in Admin-Mode: " + restartLoopException.ToString());
-                    // Resource strings hold "\n" as a literal backslash-n, which is turned into
-                    // real line breaks here. {0} receives the exception message.
-                    App.MessageBoxHelper.Show(
-                        string.Format(
-                            ((Application.Current.TryFindResource("Text_ElevatedStartError_Line1") as string ?? "Error starting application with elevated rights:\\n{0}")
-                                .Replace("\\n", Environment.NewLine))
-                            + Environment.NewLine
-                            + Environment.NewLine
-                            + ((Application.Current.TryFindResource("Text_ElevatedStartError_Line2") as string ?? "The program will now start with normal user rights.")
-                                .Replace("\\n", Environment.NewLine)),
-                            restartLoopException.Message),
-                        App.AppName ?? "",
-                        MessageBoxButton.OK,
-                        MessageBoxImage.Error);
-                }
-            }
-
-            App.LogMessage($"[CheckArgumentsMainWindow] " + string.Join(" ", App.Instance.CommandLineArgs));
-            
-        }
-
         #region Get Online Messages
 
         /// <summary>
@@ -454,12 +387,6 @@ namespace IxnoVio
             }
         }
 
-        public class NetworkDeviceInfo
-        {
-            public string Name { get; set; }
-            public List<string> IpAddresses { get; set; }
-        }
-
         /// <summary>
         /// Returns interfaces that are up and not loopback, each with its IPv4 addresses only, so
         /// IPv6 is skipped. An interface without IPv4 is still added, with an empty list. On an
@@ -793,5 +720,159 @@ namespace IxnoVio
         }
 
         #endregion
+
+        /// <summary>
+        /// Maps the Win32_Processor Architecture value to a label. Only the first processor
+        /// instance is read, and any value not listed becomes "Unknown".
+        /// </summary>
+        private void GetProcessorArchitecture()
+        {
+            App.LogMessage("[GetProcessorArchitecture] Start task");
+
+            try
+            {
+                // WMI-abfrage für Processor-Architektur
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT Architecture FROM Win32_Processor"))
+                {
+                    ManagementObjectCollection collection = searcher.Get();
+
+                    if (collection.Count > 0)
+                    {
+                        // Hol das erste Exemplar von Win32_Processor und lese die Architecture-Eigenschaft
+                        ushort architectureCode = (ushort)collection.Cast<ManagementObject>().First()["Architecture"];
+
+                        // The label is reset before mapping, so a stale value from an earlier call
+                        // cannot remain.
+                        _visibleData.Var_cpu_arch_shown = "";
+
+                        if (architectureCode == 0)
+                        {
+                            _visibleData.Var_cpu_arch_shown = "x86";
+                        }
+                        else if (architectureCode == 9)
+                        {
+                            _visibleData.Var_cpu_arch_shown = "x64";
+                        }
+                        else if (architectureCode == 5)
+                        {
+                            _visibleData.Var_cpu_arch_shown = "ARM";
+                        }
+                        else if (architectureCode == 12)
+                        {
+                            _visibleData.Var_cpu_arch_shown = "ARM64";
+                        }
+                        else
+                        {
+                            _visibleData.Var_cpu_arch_shown = "Unknown";
+                        }
+
+                        App.LogMessage("[GetProcessorArchitecture] Detected an " + _visibleData.Var_cpu_arch_shown + "-based system");
+                        App.LogMessage("[GetProcessorArchitecture] Successfully finished");
+                    }
+                    else
+                    {
+                        App.LogMessage("[GetProcessorArchitecture] ERROR: no cpu arch information found");
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                App.LogMessage("[GetProcessorArchitecture] ERROR: " + ex);
+            }
+        }
+
+        /// <summary>
+        /// Fills the CPU name and socket from the first Win32_Processor instance. CPUCores is set
+        /// from Environment.ProcessorCount before the query, so it has a value even when WMI fails.
+        /// </summary>
+        private void DisplayCPUInformation()
+        {
+            App.LogMessage("[DisplayCPUInformation] Start task");
+
+            // Fallback cores xy
+            CPUCores = $"{Environment.ProcessorCount}";
+
+            try
+            {
+                // WMI-Query to get processor info
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(new ObjectQuery("SELECT Name, SocketDesignation FROM Win32_Processor")))
+                {
+                    ManagementObjectCollection collection = searcher.Get();
+
+                    if (collection.Count > 0)
+                    {
+                        ManagementObject processorInfo = collection.Cast<ManagementObject>().First();
+                        object processorName = processorInfo["Name"];
+                        object processorSocket = processorInfo["SocketDesignation"];
+
+                        // Check if processorName is valid and if so set cpuinfo full
+                        if (!String.IsNullOrEmpty(processorName?.ToString()))
+                        {
+                            _visibleData.Var_cpu_name_shown = processorName.ToString();
+                        }
+                        else
+                        {
+                            App.LogMessage("[DisplayCPUInformation] ERROR: cpu_name is empty");
+                        }
+
+                        // Check if processorSocket is valid and if so set socket full
+                        if (!String.IsNullOrEmpty(processorSocket?.ToString()))
+                        {
+                            _visibleData.Var_cpu_socket_shown = processorSocket.ToString();
+                        }
+                        else
+                        {
+                            App.LogMessage("[DisplayCPUInformation] ERROR: cpu_socket is empty");
+                        }
+                    }
+                    else
+                    {
+                        App.LogMessage("[DisplayCPUInformation] ERROR: no cpu information found");
+                    }
+                }
+                App.LogMessage("[DisplayCPUInformation] " + _visibleData.Var_cpu_name_shown);
+                App.LogMessage("[DisplayCPUInformation] " + _visibleData.Var_cpu_socket_shown);
+                App.LogMessage("[DisplayCPUInformation] Successfully finished");
+            }
+            catch (Exception ex)
+            {
+                App.LogMessage("[DisplayCPUInformation] ERROR: " + ex);
+            }
+        }
+
+
+        /// <summary>
+        /// Shows "not available" texts first, then replaces each one whose value is set and not
+        /// "Unknown". It relies on DisplayCPUInformation and GetProcessorArchitecture having run
+        /// earlier, and shows the fallbacks otherwise.
+        /// </summary>
+        private void DisplayCPUInformationAtPCInfoTab()
+        {
+            // Prüfen, ob der PC passende Werte liefert, ansonsten Fallback-Werte benutzen
+            txt_pc_info_hardware_cpu_nameContent.Text = (string)(Application
+                .Current.TryFindResource("Text_CPUInfo_NotAvailable") ?? "Processor information not available");
+
+            txt_pc_info_hardware_cpu_socketContent.Text = (string)(Application
+                .Current.TryFindResource("Text_CPUSocketInfo_NotAvailable") ?? "Socket information not available");
+
+            txt_pc_info_hardware_cpu_architectureContent.Text = (string)(Application
+                .Current.TryFindResource("Text_CPUArchitectureInfo_NotAvailable") ?? "Architecture information not available");
+
+            // Check ob gültig
+            if (!string.IsNullOrEmpty(_visibleData.Var_cpu_name_shown) && _visibleData.Var_cpu_name_shown != "Unknown")
+            {
+                txt_pc_info_hardware_cpu_nameContent.Text = _visibleData.Var_cpu_name_shown;
+            }
+
+            if (!string.IsNullOrEmpty(_visibleData.Var_cpu_socket_shown) && _visibleData.Var_cpu_socket_shown != "Unknown")
+            {
+                txt_pc_info_hardware_cpu_socketContent.Text = _visibleData.Var_cpu_socket_shown;
+            }
+
+            if (!string.IsNullOrEmpty(_visibleData.Var_cpu_arch_shown) && _visibleData.Var_cpu_arch_shown != "Unknown")
+            {
+                txt_pc_info_hardware_cpu_architectureContent.Text = _visibleData.Var_cpu_arch_shown;
+            }
+        }
     }
 }

@@ -10,15 +10,11 @@ using System.Windows.Media;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
-using LibreHardwareMonitor.Hardware;
 using System.Security.Principal;
 using System.Windows.Interop;
 using System.Diagnostics.Eventing.Reader;
-using ManagedWifi;
 using System.Windows.Threading;
 using Microsoft.Win32;
-using Microsoft.Extensions.Configuration;
-using WindowsDisplayAPI;
 using System.Security;
 using System.Threading.Tasks;
 using System.Text.Json.Serialization;
@@ -86,6 +82,55 @@ namespace IxnoVio
             }
         }
 
+        // Creates and starts the display brightness timer
+        private void AutoSetDisplayBrightnessTimer()
+        {
+            // A zero first interval applies the brightness at once; the tick then sets one minute
+            Timer_AutoSetDisplayBrightness = new DispatcherTimer
+            {
+                Interval = InstantlyStartTimer_AutoSetDisplayBrightness ? TimeSpan.Zero : TimeSpan.FromMinutes(1)
+            };
+            InstantlyStartTimer_AutoSetDisplayBrightness = false;
+            Timer_AutoSetDisplayBrightness.Tick += Timer_AutoSetDisplayBrightness_Tick;
+            Timer_AutoSetDisplayBrightness.Start();
+            App.LogMessage("[AutoSetDisplayBrightnessTimer] Started Timer_AutoSetDisplayBrightness");
+        }
+
+        // Creates and starts the dark mode timer, checking once a minute
+        private void AutoSwitchDarkModeTimer()
+        {
+            Timer_autoSwitchDarkModeTimer = new DispatcherTimer
+            {
+                Interval = TimeSpan.FromMinutes(1)
+            };
+            Timer_autoSwitchDarkModeTimer.Tick += async (s, e) => await CheckDarkModeTime();
+            Timer_autoSwitchDarkModeTimer.Start();
+            App.LogMessage("[AutoSwitchDarkModeTimer] Started Timer_autoSwitchDarkModeTimer");
+        }
+
+        // Creates and starts the app update timer; 600 s matches the update manager's request interval
+        private void AutoUpdateCheck()
+        {
+            Timer_AutoUpdateCheck = new DispatcherTimer
+            {
+                Interval = TimeSpan.FromSeconds(600)
+            };
+            // Only true makes the manager report through UpdateResultEvent
+            Timer_AutoUpdateCheck.Tick += async (s, e) => await new AppUpdateManager().CheckAndUpdateAppVersion(true);
+            Timer_AutoUpdateCheck.Start();
+            App.LogMessage("[AutoUpdateCheck] Started Timer_AutoUpdateCheck");
+        }
+
+        // Handler of AppUpdateManager.UpdateResultEvent, which passes the result text first and the status label second
+        private void UpdateUIWithAppUpdateResult(string updateResult, string updateLabelText, string iconContent, string iconToolTip, string onlineAppVer)
+        {
+            txtblock_dashboard_appupdate.Text = updateResult;
+            txtblock_dashboard_appupdate_label.Text = updateLabelText;
+            Button_dashboard_appupdate_icon.Content = iconContent;
+            Button_dashboard_appupdate_icon.ToolTip = iconToolTip;
+            App.LogMessage("[UpdateUIWithAppUpdateResult] Dashboard update info set, online version: " + onlineAppVer);
+        }
+
         // AutoSwitchDarkMode function
         private async Task CheckDarkModeTime()
         {
@@ -144,6 +189,30 @@ namespace IxnoVio
             }
         }
 
+        // Toggles the Windows system theme (apps and taskbar) between light and dark
+        private Task ChangeDarkMode()
+        {
+            return Task.Run(() =>
+            {
+                using RegistryKey personalizeKey = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Themes\Personalize");
+                // 0 is dark, 1 or a missing value is light
+                int newLightThemeValue = (personalizeKey.GetValue("AppsUseLightTheme") as int? ?? 1) == 0 ? 1 : 0;
+                App.LogMessage("[ChangeDarkMode] Switch system to " + (newLightThemeValue == 0 ? "dark" : "light") + " mode");
+                personalizeKey.SetValue("AppsUseLightTheme", newLightThemeValue, RegistryValueKind.DWord);
+                personalizeKey.SetValue("SystemUsesLightTheme", newLightThemeValue, RegistryValueKind.DWord);
+                // WM_SETTINGCHANGE "ImmersiveColorSet" to HWND_BROADCAST makes Windows and the apps (and App's SystemEvents) apply it
+                SendMessageTimeout((IntPtr)0xFFFF, 0x001A, IntPtr.Zero, "ImmersiveColorSet", 0x0002, 5000, out _);
+            });
+        }
+
+        private async void Button_pcsettings_change_darkmode_Click(object sender, RoutedEventArgs e)
+        {
+            App.LogMessage("[Dashboard] Button Button_pcsettings_change_darkmode clicked");
+            // Toggles the Windows system theme, then updates the button and info texts.
+            await ChangeDarkMode();
+            SetDarkModeInfoTexts();
+        }
+
         // [Event Handler] Block mouse wheel scrolling on closed ComboBoxes
         private void ComboBox_PreviewMouseWheel_stopScrolling(object sender, MouseWheelEventArgs e)
         {
@@ -156,6 +225,9 @@ namespace IxnoVio
                 e.Handled = true;
             }
         }
+
+        // When true, the notification colours follow the system dark mode state instead of the theme
+        private bool SwitchAppAlertColorsOnSystemDarkModeState = false;
 
         // [Event Handler] Theme ComboBox Change
         private async void ComboBox_theme_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -674,6 +746,15 @@ namespace IxnoVio
             // each grid to 420 pixels.
             LeftFileDataGrid.MaxHeight = Tb_dashboard_wrappannel_FileManger.ActualHeight * 0.7;
             RightFileDataGrid.MaxHeight = Tb_dashboard_wrappannel_FileManger.ActualHeight * 0.7;
+        }
+
+        private void ProgressBar_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            // Clips the bar (and its fill) to a rounded shape that follows its current size.
+            if (sender is ProgressBar progressBar)
+            {
+                progressBar.Clip = new RectangleGeometry(new Rect(e.NewSize), e.NewSize.Height / 2, e.NewSize.Height / 2);
+            }
         }
         #endregion
 

@@ -257,6 +257,54 @@ namespace IxnoVio
             }
         }
 
+        private void FileDataGrid_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            // A double-click does what Enter does: open the selected folder in the grid or the
+            // selected file with its program.
+            FileDataGrid_PreviewKeyDown(sender, new KeyEventArgs(Keyboard.PrimaryDevice, PresentationSource.FromVisual((Visual)sender), e.Timestamp, Key.Enter));
+        }
+
+        private async void PathBox_KeyDown(object sender, KeyEventArgs e)
+        {
+            // Enter loads the typed path into the grid of the same side.
+            if (e.Key == Key.Enter && sender is TextBox box)
+            {
+                await LoadDirectoryAsync(box.Text, sender == LeftPathBox ? LeftFileDataGrid : RightFileDataGrid, box);
+            }
+        }
+
+        /// <summary>
+        /// Two-pane keyboard commands on the active pane: F3 view, F5 copy, F6 move, F8/Delete
+        /// delete, F2 rename.
+        /// </summary>
+        private async void AdmiFile_KeyDown(object sender, KeyEventArgs e)
+        {
+            switch (e.Key)
+            {
+                case Key.F3:
+                    e.Handled = true;
+                    await AdmiFile_ShowFile();
+                    break;
+                case Key.F5:
+                    e.Handled = true;
+                    await AdmiFile_CopyFile();
+                    break;
+                case Key.F6:
+                    e.Handled = true;
+                    await AdmiFile_MoveFile();
+                    break;
+                case Key.F8:
+                case Key.Delete:
+                    e.Handled = true;
+                    DeleteButton_Click(sender, e);
+                    break;
+                case Key.F2:
+                    e.Handled = true;
+                    RenameButton_Click(sender, e);
+                    break;
+            }
+        }
+
         // Buttons beginning
         private async void CopyButton_Click(object sender, RoutedEventArgs e)
         {
@@ -489,6 +537,52 @@ namespace IxnoVio
             AdmiFile_LeftListViewActive = false;
         }
 
+        // Set while the drive combo boxes are being filled
+        private bool AdmiFile_IsInitializingDrives = false;
+
+        // Shows the folders, then the files of path in grid and the path in pathBox; callable from any thread
+        private async Task LoadDirectoryAsync(string? path, DataGrid grid, TextBox pathBox)
+        {
+            try
+            {
+                List<FileSystemInfo> entries = await Task.Run(() =>
+                {
+                    var directory = new DirectoryInfo(path!);
+                    var items = new List<FileSystemInfo>(directory.GetDirectories());
+                    items.AddRange(directory.GetFiles());
+                    return items;
+                });
+
+                await Dispatcher.InvokeAsync(() =>
+                {
+                    grid.ItemsSource = entries;
+                    pathBox.Text = path;
+                });
+            }
+            catch (Exception ex)
+            {
+                App.LogMessage("[LoadDirectoryAsync] ERROR while loading directory " + path + ": " + ex);
+
+                var message = Application.Current.TryFindResource("LoadDirectoryError_Message") as string ?? "Error loading directory: {0}";
+                await Dispatcher.InvokeAsync(() => App.MessageBoxHelper.Show(
+                    string.Format(message, ex.Message),
+                    App.AppName ?? "",
+                    MessageBoxButton.OK,
+                    MessageBoxImage.Error
+                ));
+            }
+        }
+
+        // Saves both pane paths to the settings file
+        private void AdmiFile_SaveCurrentPathsToIniFile()
+        {
+            IniFileHandler.Var_AdmiFile_LeftBoxPath = LeftPathBox.Text;
+            IniFileHandler.Var_AdmiFile_RightBoxPath = RightPathBox.Text;
+            IniFileHandler.WriteIntoSettingsIni("AdmiFile_LeftBoxPath", IniFileHandler.Var_AdmiFile_LeftBoxPath);
+            IniFileHandler.WriteIntoSettingsIni("AdmiFile_RightBoxPath", IniFileHandler.Var_AdmiFile_RightBoxPath);
+            App.LogMessage("[AdmiFile_SaveCurrentPathsToIniFile] Saved paths " + LeftPathBox.Text + " and " + RightPathBox.Text);
+        }
+
         private void AdmiFile_LoadDrives()
         {
             try
@@ -608,6 +702,10 @@ namespace IxnoVio
             inputHistory.Clear();
             inputHistoryIndex = -1;
         }
+
+        // AdmiBot "typing" animation: timer and current number of dots
+        private DispatcherTimer? loadingTimer;
+        private int dotCount = 0;
 
         /// <summary>
         /// A new timer is created on every call, and a non-null loadingTimer is what tells
@@ -770,6 +868,75 @@ namespace IxnoVio
             // Runs even when the trimmed input was empty. Both controls stay disabled until the
             // reply path stops the animation and turns them back on.
             StartLoadingAnimation();
+        }
+
+        // Adds the user's line to the chat
+        private void AppendUserInput(string userInput)
+        {
+            var paragraph = new Paragraph();
+            paragraph.Inlines.Add(new Run((Application.Current.TryFindResource("AdmiBot_UserPrefix") as string ?? "You") + ": ") { FontWeight = FontWeights.Bold });
+            paragraph.Inlines.Add(new Run(userInput));
+            ChatOutput.Document.Blocks.Add(paragraph);
+            ChatOutput.ScrollToEnd();
+        }
+
+        // Answers from predefined regex matches only. The short wait lets the caller start the typing animation first.
+        private async void ProcessUserInput(string userInput)
+        {
+            await Task.Delay(800);
+
+            bool Matches(string pattern) => System.Text.RegularExpressions.Regex.IsMatch(userInput, pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+
+            string reply;
+            if (Matches(@"what can you do|\bhelp\b"))
+            {
+                reply = (Application.Current.TryFindResource("AdmiBot_Reply_Capabilities") as string ?? "I can tell you the time, the date, the name of this PC, your user name and the Windows version.\\nAsk for example \"What time is it?\"").Replace("\\n", Environment.NewLine);
+            }
+            else if (Matches(@"\b(hi|hello|hey)\b"))
+            {
+                reply = Application.Current.TryFindResource("AdmiBot_Reply_Hello") as string ?? "Hello! How can I help you?";
+            }
+            else if (Matches(@"\btime\b|\bclock\b"))
+            {
+                reply = string.Format(Application.Current.TryFindResource("AdmiBot_Reply_Time") as string ?? "It is {0}.", DateTime.Now.ToString("HH:mm"));
+            }
+            else if (Matches(@"\b(date|today|day)\b"))
+            {
+                reply = string.Format(Application.Current.TryFindResource("AdmiBot_Reply_Date") as string ?? "Today is {0}.", DateTime.Now.ToString("dd.MM.yyyy"));
+            }
+            else if (Matches(@"host ?name|pc ?name|computer ?name|name of (this|my) (pc|computer)"))
+            {
+                reply = string.Format(Application.Current.TryFindResource("AdmiBot_Reply_Hostname") as string ?? "This PC is called {0}.", Hostname);
+            }
+            else if (Matches(@"user ?name|who am i"))
+            {
+                reply = string.Format(Application.Current.TryFindResource("AdmiBot_Reply_Username") as string ?? "You are signed in as {0}.", Username);
+            }
+            else if (Matches(@"windows|\bos\b|version"))
+            {
+                reply = string.Format(Application.Current.TryFindResource("AdmiBot_Reply_WindowsVersion") as string ?? "This PC runs {0} (build {1}).", App.Instance.Var_WindowsVersionName, App.Instance.Var_WindowsVersionBuild);
+            }
+            else if (Matches(@"\bthanks?\b|thank you"))
+            {
+                reply = Application.Current.TryFindResource("AdmiBot_Reply_Thanks") as string ?? "You're welcome!";
+            }
+            else
+            {
+                reply = Application.Current.TryFindResource("AdmiBot_Reply_Unknown") as string ?? "Sorry, I did not understand that. Try \"What can you do?\"";
+            }
+
+            App.LogMessage("[AdmiBot] Replied to user input");
+
+            var paragraph = new Paragraph();
+            paragraph.Inlines.Add(new Run("AdmiBot: ") { FontWeight = FontWeights.Bold, Foreground = _visibleData.Var_app_accent_color });
+            paragraph.Inlines.Add(new Run(reply));
+            ChatOutput.Document.Blocks.Add(paragraph);
+            ChatOutput.ScrollToEnd();
+
+            // The Send button follows the typed text again (UserInput_TextChanged) once the animation is stopped
+            StopLoadingAnimation();
+            UserInput.IsEnabled = true;
+            UserInput.Focus();
         }
     }
 }

@@ -222,6 +222,9 @@ namespace IxnoVio
             });
         }
 
+        // Set once the first valid CPU reading arrived
+        private bool isFirstValidCPUValue = false;
+
         private Task ShowTotalCPUUsage(DispatcherTimer Timer_cpu)
         {
             return Task.Run(() =>

@@ -116,7 +116,7 @@ namespace IxnoVio
                             Button_ComboBox_installapps_run.IsEnabled = true;
                             // Resetting to zero makes the next install start from an empty bar,
                             // not the last value reached.
-                            PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0; //reset Progressbar value
+                            KRB_AppDeploy_downloadstatus_progressBar.Value = 0; //reset Progressbar value
                         }
                     }
                     else
@@ -178,7 +178,7 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                                 Button_ComboBox_installapps_run_icon.Text = "📥";
                                 Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                                 Button_ComboBox_installapps_run.IsEnabled = true;
-                                PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0; //reset Progressbar value
+                                KRB_AppDeploy_downloadstatus_progressBar.Value = 0; //reset Progressbar value
                             }
                         }
                         else
@@ -238,7 +238,7 @@ case "Mozilla Firefox ESR (x64)":
                             Button_ComboBox_installapps_run_icon.Text = "📥";
                             Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                             Button_ComboBox_installapps_run.IsEnabled = true;
-                            PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0; //reset Progressbar value
+                            KRB_AppDeploy_downloadstatus_progressBar.Value = 0; //reset Progressbar value
                         }
                     }
                     else
@@ -290,7 +290,7 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                                 Button_ComboBox_installapps_run_icon.Text = "📥";
                                 Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                                 Button_ComboBox_installapps_run.IsEnabled = true;
-                                PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0; //reset Progressbar value
+                                KRB_AppDeploy_downloadstatus_progressBar.Value = 0; //reset Progressbar value
                             }
                         }
                         else
@@ -350,7 +350,7 @@ string message = string.Format(((System.Windows.Application.Current.TryFindResou
                                 Button_ComboBox_installapps_run_icon.Text = "📥";
                                 Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                                 Button_ComboBox_installapps_run.IsEnabled = true;
-                                PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0; //reset Progressbar value
+                                KRB_AppDeploy_downloadstatus_progressBar.Value = 0; //reset Progressbar value
                             }
                         }
                         else
@@ -400,7 +400,7 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                                 Button_ComboBox_installapps_run_icon.Text = "📥";
                                 Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                                 Button_ComboBox_installapps_run.IsEnabled = true;
-                                PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0; //reset Progressbar value
+                                KRB_AppDeploy_downloadstatus_progressBar.Value = 0; //reset Progressbar value
                             }
                         }
                         else
@@ -481,7 +481,7 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                                 Button_ComboBox_installapps_run_icon.Text = "📥";
                                 Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                                 Button_ComboBox_installapps_run.IsEnabled = true;
-                                PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0;
+                                KRB_AppDeploy_downloadstatus_progressBar.Value = 0;
                             }
                         }
                         else
@@ -555,7 +555,7 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                                     Button_ComboBox_installapps_run_icon.Text = "📥";
                                     Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                                     Button_ComboBox_installapps_run.IsEnabled = true;
-                                    PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0;
+                                    KRB_AppDeploy_downloadstatus_progressBar.Value = 0;
                                 }
                             }
                             else
@@ -620,7 +620,7 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                                 Button_ComboBox_installapps_run_icon.Text = "📥";
                                 Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                                 Button_ComboBox_installapps_run.IsEnabled = true;
-                                PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0;
+                                KRB_AppDeploy_downloadstatus_progressBar.Value = 0;
                             }
                         }
                         else
@@ -673,7 +673,7 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                                     Button_ComboBox_installapps_run_icon.Text = "📥";
                                     Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                                     Button_ComboBox_installapps_run.IsEnabled = true;
-                                    PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0;
+                                    KRB_AppDeploy_downloadstatus_progressBar.Value = 0;
                                 }
                             }
                             else
@@ -730,7 +730,7 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                                 Button_ComboBox_installapps_run_icon.Text = "📥";
                                 Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                                 Button_ComboBox_installapps_run.IsEnabled = true;
-                                PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0;
+                                KRB_AppDeploy_downloadstatus_progressBar.Value = 0;
                             }
                         }
                         else
@@ -781,7 +781,7 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                                     Button_ComboBox_installapps_run_icon.Text = "📥";
                                     Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                                     Button_ComboBox_installapps_run.IsEnabled = true;
-                                    PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0;
+                                    KRB_AppDeploy_downloadstatus_progressBar.Value = 0;
                                 }
                             }
                             else
@@ -882,7 +882,7 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                                 Button_ComboBox_installapps_run_icon.Text = "📥";
                                 Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                                 Button_ComboBox_installapps_run.IsEnabled = true;
-                                PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0;
+                                KRB_AppDeploy_downloadstatus_progressBar.Value = 0;
                             }
                         }
                         else
@@ -1003,7 +1003,7 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                             Button_ComboBox_installapps_run_icon.Text = "📥";
                             Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                             Button_ComboBox_installapps_run.IsEnabled = true;
-                            PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0;
+                            KRB_AppDeploy_downloadstatus_progressBar.Value = 0;
                         }
                         break;
 
@@ -1048,7 +1048,7 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                                 Button_ComboBox_installapps_run_icon.Text = "📥";
                                 Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                                 Button_ComboBox_installapps_run.IsEnabled = true;
-                                PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0;
+                                KRB_AppDeploy_downloadstatus_progressBar.Value = 0;
                             }
                         }
                         else
@@ -1101,7 +1101,7 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                                 Button_ComboBox_installapps_run_icon.Text = "📥";
                                 Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                                 Button_ComboBox_installapps_run.IsEnabled = true;
-                                PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0;
+                                KRB_AppDeploy_downloadstatus_progressBar.Value = 0;
                             }
                         }
                         else
@@ -1157,7 +1157,7 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                                 Button_ComboBox_installapps_run_icon.Text = "📥";
                                 Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                                 Button_ComboBox_installapps_run.IsEnabled = true;
-                                PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0; //reset Progressbar value
+                                KRB_AppDeploy_downloadstatus_progressBar.Value = 0; //reset Progressbar value
                             }
                         }
                         else
@@ -1211,7 +1211,7 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                                     Button_ComboBox_installapps_run_icon.Text = "📥";
                                     Button_ComboBox_installapps_run_text.Text = (System.Windows.Application.Current.TryFindResource("ComboBox_installapps_Text") as string) ?? "Start installation";
                                     Button_ComboBox_installapps_run.IsEnabled = true;
-                                    PELBEDOR_AppDeploy_downloadstatus_progressBar.Value = 0;
+                                    KRB_AppDeploy_downloadstatus_progressBar.Value = 0;
                                 }
                             }
                             else

@@ -1,0 +1,72 @@
+using System;
+using System.Linq;
+using System.Management;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using System.Windows;
+
+namespace IxnoVio;
+
+/// <summary>
+/// Connectivity probe and hardware IDs read from WMI.
+/// </summary>
+public static class GetHardwareInformationHelper
+{
+    private static readonly HttpClient _httpClient = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+
+    // Any HTTP answer from the download server counts as a working connection.
+    public static async Task<bool> IsInternetAvailable()
+    {
+        try
+        {
+            using var response = await _httpClient.SendAsync(new HttpRequestMessage(HttpMethod.Head, "https://downloads.example/"));
+            return true;
+        }
+        catch (Exception ex)
+        {
+            App.LogMessage($"[IsInternetAvailable] No working internet connection: {ex.Message}");
+            return false;
+        }
+    }
+
+    public static string? GetHardwareId() => QueryWmi("Win32_ComputerSystemProduct", "UUID");
+
+    public static string? GetProcessorId() => QueryWmi("Win32_Processor", "ProcessorId");
+
+    public static string? GetHardDriveId() => QueryWmi("Win32_DiskDrive WHERE Index = 0", "SerialNumber");
+
+    /// <summary>
+    /// On failure this returns the texts LicenseChecker.CheckLicense compares against: WMI error →
+    /// MotherboardIdNotAvailable, empty serial number → MotherboardIdNotValid.
+    /// </summary>
+    public static string? GetMotherboardId()
+    {
+        string? id = QueryWmi("Win32_BaseBoard", "SerialNumber");
+        if (id == null) { return Application.Current.TryFindResource("MotherboardIdNotAvailable") as string ?? "Motherboard identification not possible"; }
+        if (id == "") { return Application.Current.TryFindResource("MotherboardIdNotValid") as string ?? "No valid motherboard ID available"; }
+        return id;
+    }
+
+    // First value of the property (trimmed); "" when WMI has none, null when the query fails.
+    private static string? QueryWmi(string source, string property, [CallerMemberName] string caller = "")
+    {
+        try
+        {
+            using var searcher = new ManagementObjectSearcher($"SELECT {property} FROM {source}");
+            foreach (var mo in searcher.Get().Cast<ManagementObject>())
+            {
+                using (mo)
+                {
+                    return mo[property]?.ToString()?.Trim() ?? "";
+                }
+            }
+            return "";
+        }
+        catch (Exception ex)
+        {
+            App.LogMessage($"[{caller}] ERROR: {ex}");
+            return null;
+        }
+    }
+}
