@@ -723,6 +723,41 @@ namespace IxnoVio
             return child;
         }
 
+        /// <summary>
+        /// Places a child element in a grid cell, adds it to the grid and returns it.
+        /// </summary>
+        private static T Add<T>(Grid parent, T child, int row, int column, int columnSpan = 1) where T : UIElement
+        {
+            Grid.SetRow(child, row);
+            Grid.SetColumn(child, column);
+            Grid.SetColumnSpan(child, columnSpan);
+            return Add(parent, child);
+        }
+
+        /// <summary>
+        /// Adds the given number of Auto-sized rows to a grid.
+        /// </summary>
+        private static void AddAutoRows(Grid grid, int count)
+        {
+            for (int i = 0; i < count; i++)
+                grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+        }
+
+        /// <summary>
+        /// Adds one column per width to a grid.
+        /// </summary>
+        private static void AddColumns(Grid grid, params GridLength[] widths)
+        {
+            foreach (GridLength width in widths)
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = width });
+        }
+
+        private static readonly GridLength Star = new GridLength(1, GridUnitType.Star);
+
+        // Columns of RootGrid: logo, left tab bar, title, right tab bar and the three caption
+        // buttons. Row 1 content spans all of them.
+        private const int RootGridColumns = 7;
+
         // Theme list: index 0 is a placeholder, 1-16 follow IniFileHandler.GetThemeIndex.
         private static readonly string[] ThemeItems =
         {
@@ -751,50 +786,51 @@ namespace IxnoVio
             // The order of the Build calls matters: this method creates RootGrid and tabControl,
             // and every later step attaches to one of them, so it must run first.
             RootGrid = new Grid();
-            Win11MicaRootGridRow = new RowDefinition();
-            // Row 0 holds the title bar. Its TextBlock and buttons get no Grid.SetRow, so they
-            // stay in this row.
+            Win11MicaRootGridRow = new RowDefinition { Height = GridLength.Auto };
+            // Row 0 holds the title bar: the logo panel, the left tab bar, the title, the right tab
+            // bar and the caption buttons, each in a column of its own. It is sized Auto, so it
+            // grows when the tab-bar panels turn vertical below 675 px.
             RootGrid.RowDefinitions.Add(Win11MicaRootGridRow);
             // Row 1 holds the tab control and everything that overlays it.
             RootGrid.RowDefinitions.Add(new RowDefinition());
+            AddColumns(RootGrid, GridLength.Auto, GridLength.Auto, Star, GridLength.Auto, GridLength.Auto, GridLength.Auto, GridLength.Auto);
 
-            Titlebar_Text = Add(RootGrid, new TextBlock());
+            Titlebar_Text = Add(RootGrid, new TextBlock { VerticalAlignment = VerticalAlignment.Center }, 0, 2);
             // The title bar shows the window title, which the start-up code sets.
             Titlebar_Text.SetBinding(TextBlock.TextProperty, new Binding(nameof(Title)) { Source = this });
 
-            var minimizeButton = Add(RootGrid, new Button { Content = "0", FontFamily = new FontFamily("Marlett") });
+            var minimizeButton = Add(RootGrid, new Button { Content = "0", FontFamily = new FontFamily("Marlett"), Width = 46, VerticalAlignment = VerticalAlignment.Top }, 0, 4);
             // This button and the close button below are kept only as locals. They are reached
             // through their Click handlers, never by name.
             minimizeButton.Click += Minimize_Click;
 
             // Marlett glyphs: 0 minimize, 1 maximize, 2 restore (Window_StateChanged swaps 1/2), r close.
-            BtnMaximize = Add(RootGrid, new Button { Content = "1", FontFamily = new FontFamily("Marlett") });
+            BtnMaximize = Add(RootGrid, new Button { Content = "1", FontFamily = new FontFamily("Marlett"), Width = 46, VerticalAlignment = VerticalAlignment.Top }, 0, 5);
             BtnMaximize.Click += Maximize_Click;
 
-            var closeButton = Add(RootGrid, new Button { Content = "r", FontFamily = new FontFamily("Marlett") });
+            var closeButton = Add(RootGrid, new Button { Content = "r", FontFamily = new FontFamily("Marlett"), Width = 46, VerticalAlignment = VerticalAlignment.Top }, 0, 6);
             closeButton.Click += Close_Click;
 
             // Tabs are added to this control in the order the Build methods run. Moving a Build
             // call changes the tab index order.
-            tabControl = Add(RootGrid, new TabControl());
-            Grid.SetRow(tabControl, 1);
+            tabControl = Add(RootGrid, new TabControl(), 1, 0, RootGridColumns);
             // SelectionChanged bubbles, so it also fires for ComboBoxes and DataGrids inside the
             // tabs. It is not limited to tab switches.
             tabControl.SelectionChanged += TabControl_SelectionChanged;
 
             // App logo and title
-            Tb_dashboard_wrappannel_header_applogo = Add(RootGrid, new StackPanel());
-            Grid.SetRow(Tb_dashboard_wrappannel_header_applogo, 1);
+            Tb_dashboard_wrappannel_header_applogo = Add(RootGrid, new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Top }, 0, 0);
             Tb_dashboard_border_header_applogo = Add(Tb_dashboard_wrappannel_header_applogo, new Border());
             // The chained assignment stores the new Grid in the field and sets it as the Border's
             // only child in one step.
-            Tb_dashboard_border_header_applogo.Child = Tb_dashboard_grid_header_applogo = new Grid();
+            // The fixed size keeps the logo image that AddAppLogoImage adds from growing.
+            Tb_dashboard_border_header_applogo.Child = Tb_dashboard_grid_header_applogo = new Grid { Width = 32, Height = 32 };
             AppLogoImage = Add(Tb_dashboard_grid_header_applogo, new Image());
             dashboard_app_title = Add(Tb_dashboard_wrappannel_header_applogo, new TextBlock { Text = "IxnoVio" });
 
             // Left tab bar buttons
-            stackpanel_tabbar_buttons_left = Add(RootGrid, new StackPanel());
-            Grid.SetRow(stackpanel_tabbar_buttons_left, 1);
+            // UpdateUIForWindowSize turns both tab-bar panels vertical below 675 px.
+            stackpanel_tabbar_buttons_left = Add(RootGrid, new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Top }, 0, 1);
             ShowMessagesButton = Add(stackpanel_tabbar_buttons_left, new Button());
             ShowMessagesButton.Click += ShowMessagesButton_Click;
             // The button content is a panel, so the counter badge below can sit inside the button.
@@ -808,8 +844,7 @@ namespace IxnoVio
             ShowAdmiBotButton.Click += ShowAdmiBotButton_Click;
 
             // Right tab bar buttons
-            stackpanel_tabbar_buttons_right = Add(RootGrid, new StackPanel());
-            Grid.SetRow(stackpanel_tabbar_buttons_right, 1);
+            stackpanel_tabbar_buttons_right = Add(RootGrid, new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Top }, 0, 3);
             Button_Open_Tab_Help = Add(stackpanel_tabbar_buttons_right, new Button { Content = "Help" });
             Button_Open_Tab_Help.Click += Button_Open_Tab_Help_Click;
             Button_Open_Tab_Settings = Add(stackpanel_tabbar_buttons_right, new Button { Content = "Settings" });
@@ -830,24 +865,26 @@ namespace IxnoVio
             Tb_dashboard_wrappannel_border_header_grid = Add(Tb_dashboard_wrappannel_all, new Grid());
             Tb_dashboard_wrappannel_border_header = Add(Tb_dashboard_wrappannel_border_header_grid, new Border());
             Tb_dashboard_wrappannel_border_header.Child = Tb_dashboard_wrappannel_header = new Grid();
-            Tb_dashboard_wrappannel_header_time = Add(Tb_dashboard_wrappannel_header, new WrapPanel());
+            // One row per header child.
+            AddAutoRows(Tb_dashboard_wrappannel_header, 6);
+            Tb_dashboard_wrappannel_header_time = Add(Tb_dashboard_wrappannel_header, new WrapPanel(), 0, 0);
             dashboard_time = Add(Tb_dashboard_wrappannel_header_time, new TextBlock());
             txtblock_time = Add(Tb_dashboard_wrappannel_header_time, new TextBlock { Visibility = Visibility.Collapsed });
             Button_dashboard_appupdate_icon = Add(Tb_dashboard_wrappannel_header_time, new Button { Content = "⭮" });
             Button_dashboard_appupdate_icon.Click += Button_dashboard_appupdate_icon_Click;
             txtblock_dashboard_appupdate_label = Add(Tb_dashboard_wrappannel_header_time, new TextBlock());
             txtblock_dashboard_appupdate = Add(Tb_dashboard_wrappannel_header_time, new TextBlock());
-            txtblock_username = Add(Tb_dashboard_wrappannel_header, new TextBlock());
-            Tb_dashboard_wrappannel_header_buttons_wrappannel = Add(Tb_dashboard_wrappannel_header, new WrapPanel());
+            txtblock_username = Add(Tb_dashboard_wrappannel_header, new TextBlock(), 1, 0);
+            Tb_dashboard_wrappannel_header_buttons_wrappannel = Add(Tb_dashboard_wrappannel_header, new WrapPanel(), 2, 0);
             Button_app_restart = Add(Tb_dashboard_wrappannel_header_buttons_wrappannel, new Button { Content = "Restart" });
             Button_app_restart.Click += Button_app_restart_Click;
             Button_run_app_as_admin = Add(Tb_dashboard_wrappannel_header_buttons_wrappannel, new Button { Content = "Run as admin" });
             Button_run_app_as_admin.Click += Button_run_app_as_admin_Click;
-            Tb_dashboard_wrappannel_header_license = Add(Tb_dashboard_wrappannel_header, new WrapPanel());
+            Tb_dashboard_wrappannel_header_license = Add(Tb_dashboard_wrappannel_header, new WrapPanel(), 3, 0);
             txtblock_license_status_text = Add(Tb_dashboard_wrappannel_header_license, new TextBlock());
-            Button_border_bottom_sendfeedback = Add(Tb_dashboard_wrappannel_header, new Button { Content = "Send feedback" });
+            Button_border_bottom_sendfeedback = Add(Tb_dashboard_wrappannel_header, new Button { Content = "Send feedback", HorizontalAlignment = HorizontalAlignment.Left }, 4, 0);
             Button_border_bottom_sendfeedback.Click += Button_border_bottom_sendfeedback_Click;
-            Button_open_discord_server_invitation = Add(Tb_dashboard_wrappannel_header, new Button { Content = "Discord" });
+            Button_open_discord_server_invitation = Add(Tb_dashboard_wrappannel_header, new Button { Content = "Discord", HorizontalAlignment = HorizontalAlignment.Left }, 5, 0);
             Button_open_discord_server_invitation.Click += Button_open_discord_server_invitation_Click;
 
             // Dev mode warning box
@@ -862,9 +899,14 @@ namespace IxnoVio
             // relayout of the usage header. That includes each resize of the window.
             Tb_dashboard_wrappannel_header_appupdate_border_all.SizeChanged += Tb_dashboard_wrappannel_header_appupdate_border_all_SizeChanged;
             Tb_dashboard_wrappannel_header_appupdate_border_all.Child = Tb_dashboard_grid_usageinfo_top = new Grid();
-            Tb_dashboard_wrappanel_usageinfo_top_label = Add(Tb_dashboard_grid_usageinfo_top, new StackPanel());
+            // 5 columns and 3 rows: the label and the right-side panel sit in columns 0 and 4 of
+            // row 0. SetNormalUsageInfoLayout and SetSmallUsageInfoLayout place the PC type,
+            // brightness and dark mode blocks in columns 1 to 3.
+            AddColumns(Tb_dashboard_grid_usageinfo_top, GridLength.Auto, GridLength.Auto, GridLength.Auto, GridLength.Auto, GridLength.Auto);
+            AddAutoRows(Tb_dashboard_grid_usageinfo_top, 3);
+            Tb_dashboard_wrappanel_usageinfo_top_label = Add(Tb_dashboard_grid_usageinfo_top, new StackPanel(), 0, 0);
             Tb_dashboard_wrappanel_usageinfo_top_pctype_text = Add(Tb_dashboard_wrappanel_usageinfo_top_label, new TextBlock());
-            Tb_dashboard_wrappanel_usageinfo_top_pctype = Add(Tb_dashboard_grid_usageinfo_top, new WrapPanel());
+            Tb_dashboard_wrappanel_usageinfo_top_pctype = Add(Tb_dashboard_grid_usageinfo_top, new WrapPanel(), 0, 1);
 
             // Energy mode
             Tb_dashboard_wrappanel_usageinfo_top_energymode_wrappanel = Add(Tb_dashboard_wrappanel_usageinfo_top_pctype, new WrapPanel());
@@ -877,7 +919,7 @@ namespace IxnoVio
             Button_Dashboard_energymode_HighPerformance.Click += Button_Dashboard_energymode_HighPerformance_Click;
 
             // Brightness
-            Monitor_Brightness = Add(Tb_dashboard_wrappanel_usageinfo_top_pctype, new StackPanel());
+            Monitor_Brightness = Add(Tb_dashboard_grid_usageinfo_top, new StackPanel(), 0, 2);
             txtblock_ComboBox_brightness = Add(Monitor_Brightness, new TextBlock { Text = "Monitor brightness" });
             ComboBox_brightness = Add(Monitor_Brightness, new ComboBox());
             // Index 0 is a placeholder without Tag; the other items carry the percent as Tag.
@@ -893,14 +935,14 @@ namespace IxnoVio
             ComboBox_brightness.SelectionChanged += ComboBox_brightness_SelectionChanged;
 
             // Dark mode
-            Dashboard_DarkMode_Stackpanel = Add(Tb_dashboard_wrappanel_usageinfo_top_pctype, new StackPanel());
+            Dashboard_DarkMode_Stackpanel = Add(Tb_dashboard_grid_usageinfo_top, new StackPanel(), 0, 3);
             Dashboard_DarkMode_stackpanel_label = Add(Dashboard_DarkMode_Stackpanel, new TextBlock { Text = "Windows dark mode" });
             Button_pcsettings_change_darkmode = Add(Dashboard_DarkMode_Stackpanel, new Button());
             Button_pcsettings_change_darkmode.Click += Button_pcsettings_change_darkmode_Click;
             Button_pcsettings_change_darkmode.Content = Button_pcsettings_change_darkmode_text = new TextBlock();
 
             // Usage log checkbox
-            Tb_dashboard_wrappanel_usageinfo_top_rightside = Add(Tb_dashboard_grid_usageinfo_top, new StackPanel());
+            Tb_dashboard_wrappanel_usageinfo_top_rightside = Add(Tb_dashboard_grid_usageinfo_top, new StackPanel(), 0, 4);
             Tb_dashboard_wrappanel_usageinfo_top_checkbox = Add(Tb_dashboard_wrappanel_usageinfo_top_rightside, new StackPanel());
             Tb_dashboard_writeusagelogs_checkbox = Add(Tb_dashboard_wrappanel_usageinfo_top_checkbox, new CheckBox { Content = "Write usage logs" });
             // WPF raises Checked and Unchecked when IsChecked is set from code as well. Any code
@@ -944,21 +986,23 @@ namespace IxnoVio
             wrappanel_usageinfo_ram_usage_percentage_rounded_formatted_value = Add(wrappanel_usage_ram_usage, new TextBlock());
             prog_bar_ram_usage = Add(wrappanel_usage_ram_usage, new ProgressBar());
             prog_bar_ram_usage.SizeChanged += ProgressBar_SizeChanged;
+            // Each value sits in column 1, beside its description.
             wrappanel_usageinfo_ram_formattedusageinfo_ram_avail = Add(wrappanel_usage_ram_usage, new Grid());
+            AddColumns(wrappanel_usageinfo_ram_formattedusageinfo_ram_avail, GridLength.Auto, Star);
             wrappanel_usageinfo_ram_formattedusageinfo_ram_avail_desc = Add(wrappanel_usageinfo_ram_formattedusageinfo_ram_avail, new TextBlock());
-            wrappanel_usageinfo_ram_formattedusageinfo_ram_avail_value = Add(wrappanel_usageinfo_ram_formattedusageinfo_ram_avail, new TextBlock());
+            wrappanel_usageinfo_ram_formattedusageinfo_ram_avail_value = Add(wrappanel_usageinfo_ram_formattedusageinfo_ram_avail, new TextBlock(), 0, 1);
             wrappanel_usageinfo_ram_total_formatted = Add(wrappanel_usage_ram_usage, new Grid());
+            AddColumns(wrappanel_usageinfo_ram_total_formatted, GridLength.Auto, Star);
             wrappanel_usageinfo_ram_total_formatted_desc = Add(wrappanel_usageinfo_ram_total_formatted, new TextBlock());
-            wrappanel_usageinfo_ram_total_formatted_value = Add(wrappanel_usageinfo_ram_total_formatted, new TextBlock());
+            wrappanel_usageinfo_ram_total_formatted_value = Add(wrappanel_usageinfo_ram_total_formatted, new TextBlock(), 0, 1);
 
             // Disk panel
             Tb_dashboard_border_usage_diskPanel_grid = Add(Tb_dashboard_wrappannel_all, new Grid());
             Tb_dashboard_border_usage_diskPanel = Add(Tb_dashboard_border_usage_diskPanel_grid, new Border());
             Tb_dashboard_border_usage_diskPanel.Child = wrappanel_usage_diskPanel = new WrapPanel();
-            // This panel nests inside another WrapPanel. The hint TextBlock after it shares the
-            // outer panel, so it wraps beside the drive panel, not inside it.
             usage_diskPanel = Add(wrappanel_usage_diskPanel, new WrapPanel());
-            hinweisTextBlock = Add(wrappanel_usage_diskPanel, new TextBlock());
+            // The hint sits in the drive panel, so the first disk tick clears it with the panel.
+            hinweisTextBlock = Add(usage_diskPanel, new TextBlock());
         }
 
         /// <summary>
@@ -1245,23 +1289,30 @@ namespace IxnoVio
             // The border's size is watched so the two-pane layout can be adjusted on resize.
             Tb_dashboard_wrappannel_FileManger.SizeChanged += Tb_dashboard_wrappannel_FileManger_SizeChanged;
             Tb_dashboard_wrappannel_FileManger.Child = Tb_AdmiFile_header_grid = new Grid();
-            Tb_dashboard_wrappannel_FileManger_module_icon = Add(Tb_AdmiFile_header_grid, new WrapPanel());
-            Tb_dashboard_wrappannel_FileManger_warning_text = Add(Tb_AdmiFile_header_grid, new TextBlock { Text = "Beta feature: file operations take effect immediately." });
-            Tb_dashboard_wrappannel_FileManger_warning_text_keybinding = Add(Tb_AdmiFile_header_grid, new TextBlock { Text = "F3 View | F5 Copy | F6 Move | F8/Del Delete | F2 Rename" });
+            // Columns: left pane, action buttons, right pane. Rows 0-2 hold the header lines, rows
+            // 3-7 one pane control each, and the star-sized row 8 the two file grids.
+            AddColumns(Tb_AdmiFile_header_grid, Star, GridLength.Auto, Star);
+            AddAutoRows(Tb_AdmiFile_header_grid, 8);
+            Tb_AdmiFile_header_grid.RowDefinitions.Add(new RowDefinition());
+            Tb_dashboard_wrappannel_FileManger_module_icon = Add(Tb_AdmiFile_header_grid, new WrapPanel(), 0, 0, 3);
+            Tb_dashboard_wrappannel_FileManger_warning_text = Add(Tb_AdmiFile_header_grid, new TextBlock { Text = "Beta feature: file operations take effect immediately." }, 1, 0, 3);
+            Tb_dashboard_wrappannel_FileManger_warning_text_keybinding = Add(Tb_AdmiFile_header_grid, new TextBlock { Text = "F3 View | F5 Copy | F6 Move | F8/Del Delete | F2 Rename" }, 2, 0, 3);
 
             // Left side
-            LeftDriveBox_label = Add(Tb_AdmiFile_header_grid, new TextBlock { Text = "Drive:" });
-            LeftPathBox_label = Add(Tb_AdmiFile_header_grid, new TextBlock { Text = "Path:" });
-            LeftDriveComboBox = Add(Tb_AdmiFile_header_grid, new ComboBox());
+            LeftDriveBox_label = Add(Tb_AdmiFile_header_grid, new TextBlock { Text = "Drive:" }, 3, 0);
+            LeftPathBox_label = Add(Tb_AdmiFile_header_grid, new TextBlock { Text = "Path:" }, 5, 0);
+            LeftDriveComboBox = Add(Tb_AdmiFile_header_grid, new ComboBox(), 4, 0);
             LeftDriveComboBox.PreviewMouseWheel += ComboBox_PreviewMouseWheel_stopScrolling;
             LeftDriveComboBox.SelectionChanged += LeftDriveComboBox_SelectionChanged;
-            LeftPathBox = Add(Tb_AdmiFile_header_grid, new TextBox());
+            LeftPathBox = Add(Tb_AdmiFile_header_grid, new TextBox(), 6, 0);
             // Both path boxes share one KeyDown handler, so the handler must tell the left and
             // right sides apart by sender.
             LeftPathBox.KeyDown += PathBox_KeyDown;
-            AdmiFile_button_leftpath_up = Add(Tb_AdmiFile_header_grid, new Button { Content = "Up" });
+            AdmiFile_button_leftpath_up = Add(Tb_AdmiFile_header_grid, new Button { Content = "Up" }, 7, 0);
             AdmiFile_button_leftpath_up.Click += AdmiFile_button_leftpath_up_Click;
-            LeftFileDataGrid = Add(Tb_AdmiFile_header_grid, new DataGrid { Name = "LeftFileDataGrid" });
+            // Read-only: the grid would otherwise take F2 (cell edit) and Del (row removal) itself,
+            // and an edited cell would be written to the file on disk.
+            LeftFileDataGrid = Add(Tb_AdmiFile_header_grid, new DataGrid { Name = "LeftFileDataGrid", IsReadOnly = true }, 8, 0);
             // Each grid has its own GotFocus handler. This is how the active side is recorded for
             // the shared Copy, Move, Delete and Rename buttons.
             LeftFileDataGrid.GotFocus += LeftFileDataGrid_GotFocus;
@@ -1271,29 +1322,29 @@ namespace IxnoVio
             LeftFileDataGrid.PreviewKeyDown += FileDataGrid_PreviewKeyDown;
 
             // Action buttons
-            CopyButton = Add(Tb_AdmiFile_header_grid, new Button { Content = "Copy" });
+            CopyButton = Add(Tb_AdmiFile_header_grid, new Button { Content = "Copy" }, 3, 1);
             // The four action buttons sit between the panes and serve both of them. Which side is
             // the source depends on the focus tracked by the GotFocus handlers.
             CopyButton.Click += CopyButton_Click;
-            MoveButton = Add(Tb_AdmiFile_header_grid, new Button { Content = "Move" });
+            MoveButton = Add(Tb_AdmiFile_header_grid, new Button { Content = "Move" }, 4, 1);
             MoveButton.Click += MoveButton_Click;
-            FileDeleteButton = Add(Tb_AdmiFile_header_grid, new Button { Content = "Delete" });
+            FileDeleteButton = Add(Tb_AdmiFile_header_grid, new Button { Content = "Delete" }, 5, 1);
             FileDeleteButton.Click += DeleteButton_Click;
-            FileRenameButton = Add(Tb_AdmiFile_header_grid, new Button { Content = "Rename" });
+            FileRenameButton = Add(Tb_AdmiFile_header_grid, new Button { Content = "Rename" }, 6, 1);
             FileRenameButton.Click += RenameButton_Click;
 
             // Right side
-            RightDriveBox_label = Add(Tb_AdmiFile_header_grid, new TextBlock { Text = "Drive:" });
-            RightPathBox_label = Add(Tb_AdmiFile_header_grid, new TextBlock { Text = "Path:" });
-            RightDriveComboBox = Add(Tb_AdmiFile_header_grid, new ComboBox());
+            RightDriveBox_label = Add(Tb_AdmiFile_header_grid, new TextBlock { Text = "Drive:" }, 3, 2);
+            RightPathBox_label = Add(Tb_AdmiFile_header_grid, new TextBlock { Text = "Path:" }, 5, 2);
+            RightDriveComboBox = Add(Tb_AdmiFile_header_grid, new ComboBox(), 4, 2);
             RightDriveComboBox.PreviewMouseWheel += ComboBox_PreviewMouseWheel_stopScrolling;
             RightDriveComboBox.SelectionChanged += RightDriveComboBox_SelectionChanged;
-            RightPathBox = Add(Tb_AdmiFile_header_grid, new TextBox());
+            RightPathBox = Add(Tb_AdmiFile_header_grid, new TextBox(), 6, 2);
             // This shares the handler with LeftPathBox. See the note on the left side.
             RightPathBox.KeyDown += PathBox_KeyDown;
-            AdmiFile_button_rightpath_up = Add(Tb_AdmiFile_header_grid, new Button { Content = "Up" });
+            AdmiFile_button_rightpath_up = Add(Tb_AdmiFile_header_grid, new Button { Content = "Up" }, 7, 2);
             AdmiFile_button_rightpath_up.Click += AdmiFile_button_rightpath_up_Click;
-            RightFileDataGrid = Add(Tb_AdmiFile_header_grid, new DataGrid());
+            RightFileDataGrid = Add(Tb_AdmiFile_header_grid, new DataGrid { IsReadOnly = true }, 8, 2);
             RightFileDataGrid.GotFocus += RightFileDataGrid_GotFocus;
             RightFileDataGrid.PreviewMouseDoubleClick += FileDataGrid_PreviewMouseDoubleClick;
             RightFileDataGrid.PreviewKeyDown += FileDataGrid_PreviewKeyDown;
@@ -1545,9 +1596,9 @@ namespace IxnoVio
             // Scale is applied before rotate, the same as the other spinner icons.
             LoadingText.RenderTransform = loadingTransforms;
             // This button is a local. It is reachable only through its StartLoading_Click handler.
-            var startLoadingButton = Add(devPanel, new Button());
+            var startLoadingButton = Add(devPanel, new Button { Content = "Start loading" });
             startLoadingButton.Click += StartLoading_Click;
-            LoadingProgressBar = Add(devPanel, new ProgressBar { Visibility = Visibility.Collapsed });
+            LoadingProgressBar = Add(devPanel, new ProgressBar { Visibility = Visibility.Collapsed, IsIndeterminate = true });
             LoadingProgressBar.SizeChanged += ProgressBar_SizeChanged;
 
             // Test notifications
@@ -1724,20 +1775,27 @@ namespace IxnoVio
             wrappanel_help_TabsAndVersioninfo.ColumnDefinitions.Add(helpcol0 = new ColumnDefinition());
             wrappanel_help_TabsAndVersioninfo.ColumnDefinitions.Add(helpcol1 = new ColumnDefinition());
             wrappanel_help_TabsAndVersioninfo.ColumnDefinitions.Add(helpcol2 = new ColumnDefinition());
-            // This grid has three columns and one row. The tab info card gets no column, so it
-            // lands in column 0. The version table goes in column 1 and the contact card in column
-            // 2.
+            // This grid has three columns and three rows. The tab info card sits in row 0, column
+            // 0. The version table starts in column 1; the resize code moves it to column 2, or to
+            // row 1 (helprow1) of column 0 in the narrow layout. The contact card has row 2 across
+            // all columns.
+            AddAutoRows(wrappanel_help_TabsAndVersioninfo, 1);
             wrappanel_help_TabsAndVersioninfo.RowDefinitions.Add(helprow1 = new RowDefinition());
+            AddAutoRows(wrappanel_help_TabsAndVersioninfo, 1);
 
             border_help_Tabsinfo_grid = Add(wrappanel_help_TabsAndVersioninfo, new Grid());
             border_help_Tabsinfo = Add(border_help_Tabsinfo_grid, new Border());
             border_help_Tabsinfo.Child = grid_help_Tabsinfo = new Grid();
-            grid_help_Tabsinfo.RowDefinitions.Add(grid_help_Tabsinfo_Row_AdmiFile = new RowDefinition());
-            grid_help_Tabsinfo.RowDefinitions.Add(grid_help_Tabsinfo_Row_Software = new RowDefinition());
-            grid_help_Tabsinfo.RowDefinitions.Add(grid_help_Tabsinfo_Row_betafeatures = new RowDefinition());
-            textblock_help_tabs = Add(grid_help_Tabsinfo, new TextBlock { Text = "Tabs" });
-            wrappanel_help_TabsAndVersioninfo_betafeatures_title = Add(grid_help_Tabsinfo, new TextBlock { Text = "Beta features" });
-            wrappanel_help_TabsAndVersioninfo_betafeatures_text = Add(grid_help_Tabsinfo, new TextBlock { Text = "Beta features can be turned on in the settings." });
+            // Row 0 holds the title; the code hides the named rows by setting their height to 0.
+            AddAutoRows(grid_help_Tabsinfo, 1);
+            grid_help_Tabsinfo.RowDefinitions.Add(grid_help_Tabsinfo_Row_AdmiFile = new RowDefinition { Height = GridLength.Auto });
+            grid_help_Tabsinfo.RowDefinitions.Add(grid_help_Tabsinfo_Row_Software = new RowDefinition { Height = GridLength.Auto });
+            grid_help_Tabsinfo.RowDefinitions.Add(grid_help_Tabsinfo_Row_betafeatures = new RowDefinition { Height = GridLength.Auto });
+            // The beta-features title and text share their row, side by side.
+            AddColumns(grid_help_Tabsinfo, GridLength.Auto, Star);
+            textblock_help_tabs = Add(grid_help_Tabsinfo, new TextBlock { Text = "Tabs" }, 0, 0, 2);
+            wrappanel_help_TabsAndVersioninfo_betafeatures_title = Add(grid_help_Tabsinfo, new TextBlock { Text = "Beta features" }, 3, 0);
+            wrappanel_help_TabsAndVersioninfo_betafeatures_text = Add(grid_help_Tabsinfo, new TextBlock { Text = "Beta features can be turned on in the settings." }, 3, 1);
 
             // Version table
             border_help_Versioninfo_grid = Add(wrappanel_help_TabsAndVersioninfo, new Grid());
@@ -1746,50 +1804,56 @@ namespace IxnoVio
             border_help_Versioninfo = Add(border_help_Versioninfo_grid, new Border());
             var versionTable = new Grid();
             border_help_Versioninfo.Child = versionTable;
-            versionTable.RowDefinitions.Add(border_help_Versioninfo_Grid_Rows_LicenseFile = new RowDefinition());
-            versionTable.RowDefinitions.Add(border_help_Versioninfo_Grid_Rows_AppDeploy = new RowDefinition());
-            versionTable.RowDefinitions.Add(border_help_Versioninfo_Grid_Rows_AppDeployData = new RowDefinition());
-            versionTable.RowDefinitions.Add(border_help_Versioninfo_Grid_Rows_AdmiFile = new RowDefinition());
-            versionTable.RowDefinitions.Add(border_help_Versioninfo_Grid_Rows_AdmiBot = new RowDefinition());
-            textblock_product_name = Add(versionTable, new TextBlock { Text = "IxnoVio" });
-            Button_OpenInfoDialog = Add(versionTable, new Button { Content = "Diagnostics" });
+            // Columns: name, type, version. Rows: product line, column headers, then one row per
+            // component; the code hides a component by setting its named row's height to 0.
+            AddColumns(versionTable, GridLength.Auto, GridLength.Auto, Star);
+            AddAutoRows(versionTable, 5);
+            versionTable.RowDefinitions.Add(border_help_Versioninfo_Grid_Rows_LicenseFile = new RowDefinition { Height = GridLength.Auto });
+            AddAutoRows(versionTable, 1);
+            versionTable.RowDefinitions.Add(border_help_Versioninfo_Grid_Rows_AppDeploy = new RowDefinition { Height = GridLength.Auto });
+            versionTable.RowDefinitions.Add(border_help_Versioninfo_Grid_Rows_AppDeployData = new RowDefinition { Height = GridLength.Auto });
+            AddAutoRows(versionTable, 1);
+            versionTable.RowDefinitions.Add(border_help_Versioninfo_Grid_Rows_AdmiFile = new RowDefinition { Height = GridLength.Auto });
+            versionTable.RowDefinitions.Add(border_help_Versioninfo_Grid_Rows_AdmiBot = new RowDefinition { Height = GridLength.Auto });
+            textblock_product_name = Add(versionTable, new TextBlock { Text = "IxnoVio" }, 0, 0);
+            Button_OpenInfoDialog = Add(versionTable, new Button { Content = "Diagnostics" }, 0, 2);
             // The button's name and its handler name differ: Button_OpenInfoDialog is wired to
             // BtnShowDiagnostics_Click.
             Button_OpenInfoDialog.Click += BtnShowDiagnostics_Click;
-            textblock_creator_name = Add(versionTable, new TextBlock { Text = "by Minolix" });
-            textblock_version_number_IxnoVio_table_column1 = Add(versionTable, new TextBlock { Text = "Component" });
-            textblock_version_number_IxnoVio_table_column2 = Add(versionTable, new TextBlock { Text = "Type" });
-            textblock_version_number_IxnoVio_table_column3 = Add(versionTable, new TextBlock { Text = "Version" });
-            textblock_version_number_IxnoVio_name = Add(versionTable, new TextBlock { Text = "IxnoVio" });
-            textblock_version_number_IxnoVio_type = Add(versionTable, new TextBlock { Text = "App" });
-            textblock_version_number_IxnoVio_version = Add(versionTable, new TextBlock());
-            textblock_version_number_gui_name = Add(versionTable, new TextBlock { Text = "GUI" });
-            textblock_version_number_gui_type = Add(versionTable, new TextBlock { Text = "Module" });
-            textblock_version_number_gui_version = Add(versionTable, new TextBlock());
-            textblock_version_number_admicore_name = Add(versionTable, new TextBlock { Text = "AdmiCore" });
-            textblock_version_number_admicore_type = Add(versionTable, new TextBlock { Text = "Module" });
-            textblock_version_number_admicore_version = Add(versionTable, new TextBlock());
-            textblock_version_number_licensefile_name = Add(versionTable, new TextBlock { Text = "License file" });
-            textblock_version_number_licensefile_type = Add(versionTable, new TextBlock { Text = "Data" });
-            textblock_version_number_licensefile_version = Add(versionTable, new TextBlock());
-            textblock_version_number_monitoring_name = Add(versionTable, new TextBlock { Text = "PELBEDOR-ServerMonitoring" });
-            textblock_version_number_monitoring_type = Add(versionTable, new TextBlock { Text = "Module" });
-            textblock_version_number_monitoring_version = Add(versionTable, new TextBlock());
-            textblock_version_number_krb_appdeploy_name = Add(versionTable, new TextBlock { Text = "PELBEDOR-AppDeploy" });
-            textblock_version_number_krb_appdeploy_type = Add(versionTable, new TextBlock { Text = "Module" });
-            textblock_version_number_krb_appdeploy_version = Add(versionTable, new TextBlock());
-            textblock_version_number_krb_appdeploy_files_name = Add(versionTable, new TextBlock { Text = "PELBEDOR-AppDeploy data" });
-            textblock_version_number_krb_appdeploy_files_type = Add(versionTable, new TextBlock { Text = "Data" });
-            textblock_version_number_krb_appdeploy_files_version = Add(versionTable, new TextBlock());
-            textblock_version_number_ad_control_name = Add(versionTable, new TextBlock { Text = "AD-Control" });
-            textblock_version_number_ad_type = Add(versionTable, new TextBlock { Text = "Module" });
-            textblock_version_number_ad_control_version = Add(versionTable, new TextBlock());
-            textblock_version_number_AdmiFile_name = Add(versionTable, new TextBlock { Text = "AdmiFile" });
-            textblock_version_number_AdmiFile_type = Add(versionTable, new TextBlock { Text = "Module" });
-            textblock_version_number_AdmiFile_version = Add(versionTable, new TextBlock());
-            textblock_version_number_AdmiBot_name = Add(versionTable, new TextBlock { Text = "AdmiBot" });
-            textblock_version_number_AdmiBot_type = Add(versionTable, new TextBlock { Text = "Module" });
-            textblock_version_number_AdmiBot_version = Add(versionTable, new TextBlock());
+            textblock_creator_name = Add(versionTable, new TextBlock { Text = "by Minolix" }, 0, 1);
+            textblock_version_number_IxnoVio_table_column1 = Add(versionTable, new TextBlock { Text = "Component" }, 1, 0);
+            textblock_version_number_IxnoVio_table_column2 = Add(versionTable, new TextBlock { Text = "Type" }, 1, 1);
+            textblock_version_number_IxnoVio_table_column3 = Add(versionTable, new TextBlock { Text = "Version" }, 1, 2);
+            textblock_version_number_IxnoVio_name = Add(versionTable, new TextBlock { Text = "IxnoVio" }, 2, 0);
+            textblock_version_number_IxnoVio_type = Add(versionTable, new TextBlock { Text = "App" }, 2, 1);
+            textblock_version_number_IxnoVio_version = Add(versionTable, new TextBlock(), 2, 2);
+            textblock_version_number_gui_name = Add(versionTable, new TextBlock { Text = "GUI" }, 3, 0);
+            textblock_version_number_gui_type = Add(versionTable, new TextBlock { Text = "Module" }, 3, 1);
+            textblock_version_number_gui_version = Add(versionTable, new TextBlock(), 3, 2);
+            textblock_version_number_admicore_name = Add(versionTable, new TextBlock { Text = "AdmiCore" }, 4, 0);
+            textblock_version_number_admicore_type = Add(versionTable, new TextBlock { Text = "Module" }, 4, 1);
+            textblock_version_number_admicore_version = Add(versionTable, new TextBlock(), 4, 2);
+            textblock_version_number_licensefile_name = Add(versionTable, new TextBlock { Text = "License file" }, 5, 0);
+            textblock_version_number_licensefile_type = Add(versionTable, new TextBlock { Text = "Data" }, 5, 1);
+            textblock_version_number_licensefile_version = Add(versionTable, new TextBlock(), 5, 2);
+            textblock_version_number_monitoring_name = Add(versionTable, new TextBlock { Text = "PELBEDOR-ServerMonitoring" }, 6, 0);
+            textblock_version_number_monitoring_type = Add(versionTable, new TextBlock { Text = "Module" }, 6, 1);
+            textblock_version_number_monitoring_version = Add(versionTable, new TextBlock(), 6, 2);
+            textblock_version_number_krb_appdeploy_name = Add(versionTable, new TextBlock { Text = "PELBEDOR-AppDeploy" }, 7, 0);
+            textblock_version_number_krb_appdeploy_type = Add(versionTable, new TextBlock { Text = "Module" }, 7, 1);
+            textblock_version_number_krb_appdeploy_version = Add(versionTable, new TextBlock(), 7, 2);
+            textblock_version_number_krb_appdeploy_files_name = Add(versionTable, new TextBlock { Text = "PELBEDOR-AppDeploy data" }, 8, 0);
+            textblock_version_number_krb_appdeploy_files_type = Add(versionTable, new TextBlock { Text = "Data" }, 8, 1);
+            textblock_version_number_krb_appdeploy_files_version = Add(versionTable, new TextBlock(), 8, 2);
+            textblock_version_number_ad_control_name = Add(versionTable, new TextBlock { Text = "AD-Control" }, 9, 0);
+            textblock_version_number_ad_type = Add(versionTable, new TextBlock { Text = "Module" }, 9, 1);
+            textblock_version_number_ad_control_version = Add(versionTable, new TextBlock(), 9, 2);
+            textblock_version_number_AdmiFile_name = Add(versionTable, new TextBlock { Text = "AdmiFile" }, 10, 0);
+            textblock_version_number_AdmiFile_type = Add(versionTable, new TextBlock { Text = "Module" }, 10, 1);
+            textblock_version_number_AdmiFile_version = Add(versionTable, new TextBlock(), 10, 2);
+            textblock_version_number_AdmiBot_name = Add(versionTable, new TextBlock { Text = "AdmiBot" }, 11, 0);
+            textblock_version_number_AdmiBot_type = Add(versionTable, new TextBlock { Text = "Module" }, 11, 1);
+            textblock_version_number_AdmiBot_version = Add(versionTable, new TextBlock(), 11, 2);
             // The version values come from the window's DataContext (_visibleData).
             textblock_version_number_IxnoVio_version.SetBinding(TextBlock.TextProperty, nameof(VisibleData.CurrentAppVersionStable));
             textblock_version_number_gui_version.SetBinding(TextBlock.TextProperty, nameof(VisibleData.Var_Version_MainAppGUI));
@@ -1803,9 +1867,8 @@ namespace IxnoVio
             textblock_version_number_AdmiBot_version.SetBinding(TextBlock.TextProperty, nameof(VisibleData.Var_Version_AdmiBot));
 
             // Contact
-            border_helptab_contact_grid = Add(wrappanel_help_TabsAndVersioninfo, new Grid());
-            // Column 2 of the help grid.
-            Grid.SetColumn(border_helptab_contact_grid, 2);
+            // Row 2 of the help grid, across all three columns.
+            border_helptab_contact_grid = Add(wrappanel_help_TabsAndVersioninfo, new Grid(), 2, 0, 3);
             border_helptab_contact = Add(border_helptab_contact_grid, new Border());
             border_helptab_contact.Child = WrapPanel_helptab_contact = new WrapPanel();
             textblock_contact_label = Add(WrapPanel_helptab_contact, new TextBlock { Text = "Contact" });
@@ -1832,8 +1895,7 @@ namespace IxnoVio
         private void BuildFirstSetup()
         {
             // Landing page
-            scrollviewer_firstsetup_landingpage = Add(RootGrid, new ScrollViewer { Visibility = Visibility.Collapsed, IsEnabled = false });
-            Grid.SetRow(scrollviewer_firstsetup_landingpage, 1);
+            scrollviewer_firstsetup_landingpage = Add(RootGrid, new ScrollViewer { Visibility = Visibility.Collapsed, IsEnabled = false }, 1, 0, RootGridColumns);
             scrollviewer_firstsetup_landingpage.Content = grid_firstsetup_landingpage_allcontent = new Grid();
             FirstSetup_landingpage_MainBorder = Add(grid_firstsetup_landingpage_allcontent, new Border());
             FirstSetup_landingpage_MainBorder.Child = FirstSetup_landingpage_MainBorder_desc = new WrapPanel();
@@ -1855,8 +1917,7 @@ namespace IxnoVio
             Button_firstsetup_landingpage_nextpage.Click += Button_firstsetup_landingpage_nextpage_Click;
 
             // Settings page
-            firstsetup_scrollviewer = Add(RootGrid, new ScrollViewer { Visibility = Visibility.Collapsed, IsEnabled = false });
-            Grid.SetRow(firstsetup_scrollviewer, 1);
+            firstsetup_scrollviewer = Add(RootGrid, new ScrollViewer { Visibility = Visibility.Collapsed, IsEnabled = false }, 1, 0, RootGridColumns);
             firstsetup_scrollviewer.Content = grid_firstsetup_allcontent = new Grid();
             FirstSetup_MainBorder = Add(grid_firstsetup_allcontent, new Border());
             var firstSetupPanel = new StackPanel();
@@ -1893,7 +1954,8 @@ namespace IxnoVio
         private void BuildPopups()
         {
             // Assistant popup
-            AdmiBotPopup = Add(RootGrid, new Popup());
+            // StaysOpen = false closes the popup on a click outside it; it opens below its button.
+            AdmiBotPopup = Add(RootGrid, new Popup { StaysOpen = false, PlacementTarget = ShowAdmiBotButton });
             // Closed fires however the popup closes, not only from a button in it.
             AdmiBotPopup.Closed += AdmiBotPopup_Closed;
             AdmiBotPopup.Child = AdmiBotPopup_border = new Border();
@@ -1919,7 +1981,7 @@ namespace IxnoVio
             SendButton.Click += SendButton_Click;
 
             // Notification popup
-            MessagePopup = Add(RootGrid, new Popup());
+            MessagePopup = Add(RootGrid, new Popup { StaysOpen = false, PlacementTarget = ShowMessagesButton });
             MessagePopup.Closed += MessagePopup_Closed;
             MessagePopup.Child = MessagePopup_border = new Border();
             var messagePanel = new StackPanel();
@@ -1955,12 +2017,12 @@ namespace IxnoVio
             MessageList.Loaded += MessageList_Loaded;
 
             // Tutorial overlay
-            border_tutorial = Add(RootGrid, new Border { Visibility = Visibility.Collapsed, IsEnabled = false });
-            Grid.SetRow(border_tutorial, 1);
+            border_tutorial = Add(RootGrid, new Border { Visibility = Visibility.Collapsed, IsEnabled = false }, 1, 0, RootGridColumns);
             border_tutorial.Child = ScrollViewer_border_tutorial = new ScrollViewer();
             ScrollViewer_border_tutorial.Content = grid_tutorial_usageinfo = new Grid { Visibility = Visibility.Collapsed };
+            AddAutoRows(grid_tutorial_usageinfo, 2);
             border_tutorial_usageinfo = Add(grid_tutorial_usageinfo, new Rectangle());
-            grid_tutorial_usageinfo_columns = Add(grid_tutorial_usageinfo, new Grid());
+            grid_tutorial_usageinfo_columns = Add(grid_tutorial_usageinfo, new Grid(), 1, 0);
             // The close button is the only wired control in the overlay, so it is the way to
             // dismiss it from this layout.
             border_tutorial_closeButton = Add(grid_tutorial_usageinfo_columns, new Button { Content = "Close" });

@@ -32,21 +32,21 @@ namespace IxnoVio
     {
 
         /// <summary>
-        /// The compact layout stacks the three items in rows 0 to 2, each spanning all five
-        /// columns.
+        /// The compact layout stacks the three items in rows 0 to 2, each spanning columns 1 to
+        /// 3, between the label (column 0) and the right-side panel (column 4).
         /// </summary>
         private void SetSmallUsageInfoLayout()
         {
-            Grid.SetColumn(Tb_dashboard_wrappanel_usageinfo_top_pctype, 0);
-            Grid.SetColumnSpan(Tb_dashboard_wrappanel_usageinfo_top_pctype, 5);
+            Grid.SetColumn(Tb_dashboard_wrappanel_usageinfo_top_pctype, 1);
+            Grid.SetColumnSpan(Tb_dashboard_wrappanel_usageinfo_top_pctype, 3);
             Grid.SetRow(Tb_dashboard_wrappanel_usageinfo_top_pctype, 0);
 
-            Grid.SetColumn(Monitor_Brightness, 0);
-            Grid.SetColumnSpan(Monitor_Brightness, 5);
+            Grid.SetColumn(Monitor_Brightness, 1);
+            Grid.SetColumnSpan(Monitor_Brightness, 3);
             Grid.SetRow(Monitor_Brightness, 1);
 
-            Grid.SetColumn(Dashboard_DarkMode_Stackpanel, 0);
-            Grid.SetColumnSpan(Dashboard_DarkMode_Stackpanel, 5);
+            Grid.SetColumn(Dashboard_DarkMode_Stackpanel, 1);
+            Grid.SetColumnSpan(Dashboard_DarkMode_Stackpanel, 3);
             Grid.SetRow(Dashboard_DarkMode_Stackpanel, 2);
 
             Tb_dashboard_wrappanel_usageinfo_top_pctype.HorizontalAlignment = HorizontalAlignment.Center;
