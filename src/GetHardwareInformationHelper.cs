@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Management;
-using System.Net.Http;
+using System.Net.NetworkInformation;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
@@ -13,21 +13,15 @@ namespace IxnoVio;
 /// </summary>
 public static class GetHardwareInformationHelper
 {
-    private static readonly HttpClient _httpClient = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-
-    // Any HTTP answer from the download server counts as a working connection.
-    public static async Task<bool> IsInternetAvailable()
+    // Answers from the PC's network state: a connected network interface counts as a connection.
+    public static Task<bool> IsInternetAvailable()
     {
-        try
+        bool available = NetworkInterface.GetIsNetworkAvailable();
+        if (!available)
         {
-            using var response = await _httpClient.SendAsync(new HttpRequestMessage(HttpMethod.Head, "https://downloads.example/"));
-            return true;
+            App.LogMessage("[IsInternetAvailable] No network connection available");
         }
-        catch (Exception ex)
-        {
-            App.LogMessage($"[IsInternetAvailable] No working internet connection: {ex.Message}");
-            return false;
-        }
+        return Task.FromResult(available);
     }
 
     public static string? GetHardwareId() => QueryWmi("Win32_ComputerSystemProduct", "UUID");

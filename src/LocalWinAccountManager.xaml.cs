@@ -741,7 +741,8 @@ namespace IxnoVio
 
             try
             {
-                if (selectedUser != "System.Windows.Controls.ComboBoxItem: " + DefaultvalueToSelect)
+                // An empty selection means no user was chosen.
+                if (!string.IsNullOrEmpty(selectedUser))
                 {
                     // The checkbox check is repeated here even though the button is disabled while
                     // the checkbox is unticked.

@@ -605,9 +605,9 @@ namespace IxnoVio
                 else
                 {
                     App.LogMessage("[RestartProgram] Could not find file " + path + " -> restarting without logging");
-                    // This fallback starts the same executable with the same arguments without
-                    // "runas", so it runs unelevated, and then ends the process.
-                    Process.Start(exePath, args);
+                    // This fallback starts IxnoVio.exe from the same folder with the same arguments
+                    // without "runas", so it runs unelevated, and then ends the process.
+                    Process.Start(Path.Combine(Path.GetDirectoryName(exePath), "IxnoVio.exe"), args);
                     System.Environment.Exit(0);
                     return;
                 }

@@ -56,11 +56,13 @@ namespace IxnoVio
                     // Brightness is applied on every tick in the period, not only when the period
                     // changes. This reasserts the level once a minute. Only the popup below
                     // depends on a change.
-                    SetMonitorBrightness(dimmedDisplayBrightnessInt);
                     // The popup is shown only when the target level differs from
                     // AlreadySetDisplayBrightnessInt, which keeps the minute-by-minute ticks from
-                    // repeating the same notice.
-                    if (AlreadySetDisplayBrightnessInt != dimmedDisplayBrightnessInt)
+                    // repeating the same notice. SetMonitorBrightness updates that value, so it is
+                    // compared before the call.
+                    bool brightnessChanges = AlreadySetDisplayBrightnessInt != dimmedDisplayBrightnessInt;
+                    SetMonitorBrightness(dimmedDisplayBrightnessInt);
+                    if (brightnessChanges)
                     {
                         AddMessageToNotificationPopup("AutoSetDisplayBrightness", MainWindow.WarningLevel.Info, string.Format((string)(App.Current.TryFindResource("Msg_AutoSetDimming") ?? "Monitors were automatically set to {0}% brightness"), dimmedDisplayBrightnessInt));
                     }
@@ -70,8 +72,9 @@ namespace IxnoVio
                     App.LogMessage($"[AutoSetDisplayBrightness] Switch monitors to {normalDisplayBrightnessInt} percent brightness level (daytime) because time is {now.Hour:D2}:{now.Minute:D2} and AutoSetDisplayBrightness is True");
                     // Mirrors the dimming branch. Outside the window the normal level is reapplied
                     // each minute, and the notice depends on the same comparison.
+                    bool brightnessChanges = AlreadySetDisplayBrightnessInt != normalDisplayBrightnessInt;
                     SetMonitorBrightness(normalDisplayBrightnessInt);
-                    if (AlreadySetDisplayBrightnessInt != normalDisplayBrightnessInt)
+                    if (brightnessChanges)
                     {
                         AddMessageToNotificationPopup("AutoSetDisplayBrightness", MainWindow.WarningLevel.Info, string.Format((string)(App.Current.TryFindResource("Msg_AutoSetNormalBrightness") ?? "Monitors were automatically set to {0}% brightness"), normalDisplayBrightnessInt));
                     }

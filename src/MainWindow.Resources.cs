@@ -814,9 +814,8 @@ namespace IxnoVio
                 try
                 {
                     App.LogMessage($"[OpenServerMonitoringLogfile] Opening file {filePath}");
-                    // Passing a file path to Process.Start opens it with the associated
-                    // application through the shell.
-                    Process.Start(filePath);
+                    // UseShellExecute opens the file with its associated application.
+                    Process.Start(new ProcessStartInfo(filePath) { UseShellExecute = true });
                 }
                 catch (Exception ex)
                 {
