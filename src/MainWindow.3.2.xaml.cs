@@ -612,18 +612,7 @@ namespace IxnoVio
                     instruction4 + "\n\n" +
                     thanks + "\n+------------------------------------------------------------------------------------------------------------+\n\n" +
                     technical + "\n" +
-                    "App version: " + _visibleData.CurrentAppVersionStable + "\n" +
-                    "Build version: " + _visibleData.CurrentAppVersionDev + "\n" +
-                    "Version_MainAppGUI: " + _visibleData.Var_Version_MainAppGUI + "\n" +
-                    "Version_AdmiCore: " + _visibleData.Var_Version_AdmiCore + "\n" +
-                    (string.IsNullOrEmpty(_visibleData.Var_Version_LicenseFile) ? "" : "Version_LicenseFile: " + _visibleData.Var_Version_LicenseFile + "\n") +
-                    "Version_PELBEDOR_ServerMonitoring: " + _visibleData.Var_Version_PELBEDOR_ServerMonitoring + "\n" +
-                    (AppDeployEnabled ? "Version_PELBEDOR_AppDeploy: " + _visibleData.Var_Version_PELBEDOR_AppDeploy + "\n" : "") +
-                    (AppDeployEnabled ? "Version_PELBEDOR_AppDeploy_data: " + _visibleData.Var_Version_PELBEDOR_AppDeploy_data + "\n" : "") +
-                    "Version_PELBEDOR_AD_Control: " + _visibleData.Var_Version_PELBEDOR_AD_Control + "\n" +
-                    (App.Var_AdmiFileEnabled == true ? "Version_AdmiFile: " + _visibleData.Var_Version_AdmiFile + "\n" : "") +
-                    (App.Var_AdmiBotEnabled == true ? "Version_AdmiBot: " + _visibleData.Var_Version_AdmiBot + "\n" : "") +
-                    "App start time: " + App.Instance.ShowAppStartTime
+                    GetTechnicalInfoText()
                 );
             }
             else
@@ -632,18 +621,7 @@ namespace IxnoVio
                     header + "\n" +
                     normalPrompt + "\n\n\n" +
                     technical + "\n" +
-                    "App version: " + _visibleData.CurrentAppVersionStable + "\n" +
-                    "Build version: " + _visibleData.CurrentAppVersionDev + "\n" +
-                    "Version_MainAppGUI: " + _visibleData.Var_Version_MainAppGUI + "\n" +
-                    "Version_AdmiCore: " + _visibleData.Var_Version_AdmiCore + "\n" +
-                    (string.IsNullOrEmpty(_visibleData.Var_Version_LicenseFile) ? "" : "Version_LicenseFile: " + _visibleData.Var_Version_LicenseFile + "\n") +
-                    "Version_PELBEDOR_ServerMonitoring: " + _visibleData.Var_Version_PELBEDOR_ServerMonitoring + "\n" +
-                    (AppDeployEnabled ? "Version_PELBEDOR_AppDeploy: " + _visibleData.Var_Version_PELBEDOR_AppDeploy + "\n" : "") +
-                    (AppDeployEnabled ? "Version_PELBEDOR_AppDeploy_data: " + _visibleData.Var_Version_PELBEDOR_AppDeploy_data + "\n" : "") +
-                    "Version_PELBEDOR_AD_Control: " + _visibleData.Var_Version_PELBEDOR_AD_Control + "\n" +
-                    (App.Var_AdmiFileEnabled == true ? "Version_AdmiFile: " + _visibleData.Var_Version_AdmiFile + "\n" : "") +
-                    (App.Var_AdmiBotEnabled == true ? "Version_AdmiBot: " + _visibleData.Var_Version_AdmiBot + "\n" : "") +
-                    "App start time: " + App.Instance.ShowAppStartTime
+                    GetTechnicalInfoText()
                 );
             }
 
@@ -696,7 +674,18 @@ namespace IxnoVio
         {
             App.LogMessage("[HelpTab] Button Button_OpenInfoDialog clicked");
 
-            string text =
+            string text = GetTechnicalInfoText();
+
+            new DiagInfosDialog(text, _visibleData.Var_app_accent_color) { Owner = this }.ShowDialog();
+        }
+
+        /// <summary>
+        /// The technical block (versions, enabled modules, start time) of the support mail and the
+        /// diagnostics dialog.
+        /// </summary>
+        private string GetTechnicalInfoText()
+        {
+            return
                 "App version: " + _visibleData.CurrentAppVersionStable + "\n" +
                 "Build version: " + _visibleData.CurrentAppVersionDev + "\n" +
                 "Version_MainAppGUI: " + _visibleData.Var_Version_MainAppGUI + "\n" +
@@ -709,8 +698,6 @@ namespace IxnoVio
                 (App.Var_AdmiFileEnabled == true ? "Version_AdmiFile: " + _visibleData.Var_Version_AdmiFile + "\n" : "") +
                 (App.Var_AdmiBotEnabled == true ? "Version_AdmiBot: " + _visibleData.Var_Version_AdmiBot + "\n" : "") +
                 "App start time: " + App.Instance.ShowAppStartTime;
-
-            new DiagInfosDialog(text, _visibleData.Var_app_accent_color) { Owner = this }.ShowDialog();
         }
 
         /// <summary>
