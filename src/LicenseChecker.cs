@@ -477,13 +477,13 @@ namespace IxnoVio
             }
         }
 
+        // Set once the checker has ended the program itself, so App does not explain again.
+        public static bool ShutdownRequested { get; private set; }
+
         /// <summary>
         /// Goes through the dispatcher so that callers continuing after an await off the UI thread
         /// can still shut down. The caller keeps running after this call.
         /// </summary>
-        // Set once the checker has ended the program itself, so App does not explain again.
-        public static bool ShutdownRequested { get; private set; }
-
         private static void ShutdownApp(int exitCode = 1)
         {
             ShutdownRequested = true;

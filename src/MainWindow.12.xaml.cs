@@ -1902,6 +1902,7 @@ namespace IxnoVio
             tb_firstsetup_landingpage_wrappannel_header = Add(FirstSetup_landingpage_MainBorder_desc, new WrapPanel());
             tb_firstsetup_landingpage_wrappannel_header_applogo = Add(tb_firstsetup_landingpage_wrappannel_header, new WrapPanel());
             tb_firstsetup_landingpage_wrappannel_border_header_applogo = Add(tb_firstsetup_landingpage_wrappannel_header_applogo, new Border());
+            tb_firstsetup_landingpage_wrappannel_border_header_applogo.Child = new Grid { Width = 32, Height = 32 };
             tb_firstsetup_landingpage_wrappannel_header_title = Add(tb_firstsetup_landingpage_wrappannel_header, new WrapPanel());
             firstsetup_landingpage_app_title = Add(tb_firstsetup_landingpage_wrappannel_header_title, new TextBlock { Text = "Welcome to IxnoVio" });
             LanguageSelector_Firstsetup = Add(FirstSetup_landingpage_MainBorder_desc, new ComboBox());
@@ -1923,6 +1924,7 @@ namespace IxnoVio
             var firstSetupPanel = new StackPanel();
             FirstSetup_MainBorder.Child = firstSetupPanel;
             tb_firstsetup_settings_wrappannel_border_header_applogo = Add(firstSetupPanel, new Border());
+            tb_firstsetup_settings_wrappannel_border_header_applogo.Child = new Grid { Width = 32, Height = 32 };
             tb_firstsetup_desc_text = Add(firstSetupPanel, new TextBlock { Text = "Enter your name and pick a theme:" });
             username_input_firstsetup = Add(firstSetupPanel, new TextBox());
             username_input_firstsetup_error = Add(firstSetupPanel, new TextBlock { Visibility = Visibility.Collapsed });
