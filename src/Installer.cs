@@ -133,7 +133,17 @@ namespace IxnoVio
             Log("Starting installation...");
             progressDialog.textblock_progressDialog_text.Text = "Installation läuft...";
 
-            int exitCode = ExecuteProcess(@"msiexec.exe", "/i " + QuoteArgument(installerPath, string.Empty) + " /qn");
+            int exitCode;
+            try
+            {
+                exitCode = ExecuteProcess(@"msiexec.exe", "/i " + QuoteArgument(installerPath, string.Empty) + " /qn");
+            }
+            catch (System.ComponentModel.Win32Exception ex)
+            {
+                Log($"Installation could not be started: {ex.Message}");
+                ShowFinalDialog("Installation fehlgeschlagen: " + ex.Message);
+                return false;
+            }
 
             if (exitCode == 0)
             {
