@@ -768,12 +768,13 @@ namespace IxnoVio
                     {
                         if (process != null)
                         {
-                            // Both streams are read to the end. Any stdout text counts as success,
-                            // with no check of its wording.
+                            // Both streams are read to the end. Success needs exit code 0 and
+                            // some stdout text, with no check of its wording.
                             string output = process.StandardOutput.ReadToEnd();
                             string error = process.StandardError.ReadToEnd();
+                            process.WaitForExit();
 
-                            if (!string.IsNullOrWhiteSpace(output))
+                            if (process.ExitCode == 0 && !string.IsNullOrWhiteSpace(output))
                             {
                                 // Show a success message
                                 App.MessageBoxHelper.Show(
