@@ -236,16 +236,18 @@ namespace IxnoVio
         public void EnableOnlineServices()
         {
             // Guards on the in-memory flag, not on the checkbox. Setting IsChecked raises Checked
-            // when the control exists, and the direct call below then runs the same handler again;
-            // see the note on the Checked handler for how the toggle reacts to being entered
-            // twice.
+            // when the control exists; the direct call below only runs when that did not already
+            // enable the flag, so the toggle is not entered twice.
             if (!IniFileHandler.var_online_services_enabled)
             {
                 App.LogMessage("[EnableOnlineServices] Enabling online services via EnsureOnlineServicesEnabled()");
                 // Set checkbox UI (this will trigger the Checked handler below if materialized)
                 Tb_settings_content_enable_online_services_checkbox.IsChecked = true;
                 // Call the same logic used by the checked handler so behavior is identical
-                Tb_settings_content_enable_online_services_checkbox_Checked(Tb_settings_content_enable_online_services_checkbox, new RoutedEventArgs());
+                if (!IniFileHandler.var_online_services_enabled)
+                {
+                    Tb_settings_content_enable_online_services_checkbox_Checked(Tb_settings_content_enable_online_services_checkbox, new RoutedEventArgs());
+                }
             }
             else
             {
@@ -262,8 +264,7 @@ namespace IxnoVio
         /// Shared by the user click and EnableOnlineServices. The extra first-setup condition lets
         /// the handler run even when the checkbox already matches the flag, which is the case when
         /// EnableOnlineServices has just set IsChecked. Because the step below is a toggle and not
-        /// an assignment, a second pass in one call flips the flag back, so the log and INI value
-        /// can then disagree with the checkbox.
+        /// an assignment, EnableOnlineServices enters it only once per call.
         /// </summary>
         private void Tb_settings_content_enable_online_services_checkbox_Checked(object sender, RoutedEventArgs e)
         {
