@@ -453,7 +453,7 @@ _ = Task.Run(() => LoadDirectoryAsync(IniFileHandler.Var_AdmiFile_RightBoxPath, 
             {
                 using (var cts = new CancellationTokenSource(timeout))
                 {
-                    return await Task.Run(() =>
+                    var readTask = Task.Run(() =>
                     {
                         // Check if drive is ready
                         if (!driveInfo.IsReady)
@@ -471,6 +471,9 @@ _ = Task.Run(() => LoadDirectoryAsync(IniFileHandler.Var_AdmiFile_RightBoxPath, 
                             AvailableFreeSpace = driveInfo.AvailableFreeSpace
                         };
                     }, cts.Token);
+                    if (await Task.WhenAny(readTask, Task.Delay(timeout)) != readTask)
+                        throw new OperationCanceledException(cts.Token);
+                    return await readTask;
                 }
             }
             catch (OperationCanceledException)
