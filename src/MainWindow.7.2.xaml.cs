@@ -1260,7 +1260,7 @@ namespace IxnoVio
 
                                         // Nun kopieren wir optional noch eine vorbereitete Konfiguration (wincmd.ini) in das Verzeichnis:
                                         // - C:\Users\<Benutzer>\AppData\Roaming\GHISLER
-                                        string sourceFile = @".\KRB-AppDeploy\TotalCommander_Files\wincmd.ini";
+                                        string sourceFile = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KRB-AppDeploy", "TotalCommander_Files", "wincmd.ini");
 
                                         if (System.IO.File.Exists(sourceFile))
                                         {
@@ -1377,6 +1377,10 @@ namespace IxnoVio
                                             };
                                             powershell.Start();
                                             powershell.WaitForExit();
+                                            if (powershell.ExitCode != 0)
+                                            {
+                                                throw new InvalidOperationException("PowerShell exited with code " + powershell.ExitCode);
+                                            }
                                             string message = Application.Current.TryFindResource("TC_LicenseInstall_Success") as string ?? "License file installed successfully!";
                                             App.LogMessage("[PELBEDOR-AppDeploy] " + message);
                                             App.MessageBoxHelper.Show(message, App.AppName ?? "", MessageBoxButton.OK, MessageBoxImage.Information);

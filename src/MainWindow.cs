@@ -826,10 +826,10 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                                 await _installationManagerexe.InstallProductAsync(installationParamsEXE);
 
                                 // Im Total Commander TotalCommander_Files Ordner eine Datei WINCMD.INI hinterlegen
-                                string sourceFilePathwincmd = ".\\PELBEDOR-AppDeploy\\TotalCommander_Files\\wincmd.ini";
+                                string sourceFilePathwincmd = Path.Combine(Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory), "PELBEDOR-AppDeploy", "TotalCommander_Files", "wincmd.ini");
 
-                                // The source path is relative, so it resolves against the current
-                                // working directory, not BaseDirectory. If the file is missing,
+                                // The source path is built from BaseDirectory, so it does not
+                                // depend on the current working directory. If the file is missing,
                                 // this is only logged, and the install is still reported as
                                 // successful.
                                 if (File.Exists(sourceFilePathwincmd))
@@ -907,9 +907,9 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                         try
                         {
                             // RestoreDirectory puts the process working directory back after the
-                            // dialog closes. Relative paths resolved later, such as the wincmd.ini
-                            // source in the Total Commander case, depend on that directory. The
-                            // filter only offers *.key files, and the dialog opens on the desktop.
+                            // dialog closes. Relative paths resolved later depend on that
+                            // directory. The filter only offers *.key files, and the dialog opens
+                            // on the desktop.
                             App.LogMessage("[PELBEDOR-AppDeploy] " + Var_apptoinstall + ": open file dialog");
                             // OpenFileDialog erstellen
                             var openFileDialog = new Microsoft.Win32.OpenFileDialog
@@ -966,6 +966,10 @@ string reason = string.Format((System.Windows.Application.Current.TryFindResourc
                                     // ends. The message that follows is shown once the process has
                                     // exited.
                                     Tc_Lic.WaitForExit();
+                                    if (Tc_Lic.ExitCode != 0)
+                                    {
+                                        throw new InvalidOperationException("PowerShell exited with code " + Tc_Lic.ExitCode);
+                                    }
 
                                     //Meldungs-Fenster IF-Else "Lizenz wurde erfolgreich installiert" anzeigen
                                     string message = System.Windows.Application.Current.TryFindResource("TC_LicenseInstall_Success") as string ?? "License file installed successfully!";
