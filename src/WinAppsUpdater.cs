@@ -668,7 +668,7 @@ namespace IxnoVio
                                 StartInfo = new ProcessStartInfo
                                 {
                                     FileName = "winget",
-                                    Arguments = $"upgrade \"{update.Id?.Replace("\"", string.Empty)}\" --exact --source winget --accept-source-agreements --disable-interactivity --silent --include-unknown --accept-package-agreements --force",
+                                    Arguments = $"upgrade \"{update.Id?.Replace("\"", string.Empty)}\" --exact --accept-source-agreements --disable-interactivity --silent --include-unknown --accept-package-agreements --force",
                                     UseShellExecute = false,
                                     RedirectStandardOutput = true,
                                     RedirectStandardError = true,
