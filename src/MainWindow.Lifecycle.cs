@@ -146,10 +146,6 @@ namespace IxnoVio
         { 
             App.LogMessage("[FinishConstructorAfterFirstSetup] Beginning");
 
-            // This assigns the stored index before the Win11-only entry is removed; on other
-            // systems an index of 16 or more then lands on a different theme once the list
-            // shrinks.
-            ComboBox_theme_settingstab.SelectedIndex = IniFileHandler.Var_ThemeIndex; //ONLY USED A FIRST FETCH AFTER THAT AT UpdateNightlySettingsComponents() and FileWatcher!!!
             if (!App.Instance.Var_WindowsVersionName.StartsWith("Microsoft Windows 11"))
             {
                 if (ComboBox_theme_settingstab.Items.Count > 16)
@@ -158,6 +154,9 @@ namespace IxnoVio
                     ComboBox_theme_settingstab.Items.RemoveAt(16);
                 }
             }
+            // Assigned after the Win11-only entry is removed, so on other systems a stored index of
+            // 16 selects nothing instead of applying Mica and then losing the selection.
+            ComboBox_theme_settingstab.SelectedIndex = IniFileHandler.Var_ThemeIndex; //ONLY USED A FIRST FETCH AFTER THAT AT UpdateNightlySettingsComponents() and FileWatcher!!!
 
             // Events are detached only on the first run; AppStartCompleted is set to true at the
             // end of this method, so on a later call the checkbox changes below run their

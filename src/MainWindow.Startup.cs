@@ -116,9 +116,6 @@ namespace IxnoVio
         {
             App.LogMessage("[FinishConstructorAfterFirstSetup] Beginning");
 
-            // Set the app's individual theme selector index.
-            ComboBox_theme_settingstab.SelectedIndex = IniFileHandler.Var_ThemeIndex;
-
             // If not windows 11 then remove the unsupported element from combobox
             if (!App.Instance.Var_WindowsVersionName.StartsWith("Microsoft Windows 11"))
             {
@@ -127,6 +124,9 @@ namespace IxnoVio
                     ComboBox_theme_settingstab.Items.RemoveAt(16);
                 }
             }
+
+            // Set the app's individual theme selector index.
+            ComboBox_theme_settingstab.SelectedIndex = IniFileHandler.Var_ThemeIndex;
 
             // If appstart is complete, then dont re-add already active eventhandler
             if (!AppStartCompleted)
