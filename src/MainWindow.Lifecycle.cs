@@ -154,8 +154,8 @@ namespace IxnoVio
                     ComboBox_theme_settingstab.Items.RemoveAt(16);
                 }
             }
-            // Assigned after the Win11-only entry is removed, so on other systems a stored index of
-            // 16 selects nothing instead of applying Mica and then losing the selection.
+            // Assigned after the Win11-only entry is removed, so the stored index matches the list
+            // as shown; on other systems an index of 16 selects nothing.
             ComboBox_theme_settingstab.SelectedIndex = IniFileHandler.Var_ThemeIndex; //ONLY USED A FIRST FETCH AFTER THAT AT UpdateNightlySettingsComponents() and FileWatcher!!!
 
             // Events are detached only on the first run; AppStartCompleted is set to true at the
